@@ -137,8 +137,8 @@ namespace PSTConverterWizard
                 try
                 {
                     string sTempLogTwo = "ExportData Finished. Merged output files saved to: " + txtOutputFolder.Text.Trim();
-                    WriteToStausLogFile(sTempLogTwo);
-                    if (bCancelling) WriteToStausLogFile(@"Merged e-mails are created in folder '\ExportedData'"); else WriteToStausLogFile(@"Merged e-mails are created in folder '\ExportedData'");
+                    WriteLogMessage(sTempLogTwo);
+                    if (bCancelling) WriteLogMessage(@"Merged e-mails are created in folder '\ExportedData'"); else WriteLogMessage(@"Merged e-mails are created in folder '\ExportedData'");
                 }
                 catch (Exception MExx098)
                 {
@@ -150,12 +150,12 @@ namespace PSTConverterWizard
                 cAutoDownloaded_Close();
                 DialogResult resultFinal = TopMostMessageBox.Show(sFinalStatus, sCaption);
                 // Shown as a second dialog, only after the main status has been acknowledged.
-                if (bShowCorruptDialog)
+                if (blnErrorOccurred)
                 {
                     sFinalStatus = @"Some items didn't move to PST properly and are corrupted.  You should cancel and then attempt to repair manually using Outlook's inbox repair tool.  Consult Outlook's inbox repair documentation for more information.";
                     DialogResult dr = TopMostMessageBox.Show(sFinalStatus, sCaption);
                 }
-                string strSelectedFile = strLogFilePath_Directory + @"\MigrationLogFile.Log";
+                string strSelectedFile = strLogFolderPath + @"\MigrationLogFile.Log";
                 // Opens the log through Explorer only if it exists. Its path is independent of the
                 // output folder.
                 if (File.Exists(strSelectedFile))
@@ -269,8 +269,8 @@ namespace PSTConverterWizard
                 try
                 {
                     string sTempLogTwo = "ExportData Finished. Merged output files saved to: " + sParentFolderIs;
-                    WriteToStausLogFile(sTempLogTwo);
-                    if (bCancelling) WriteToStausLogFile(@"Merged e-mails are created in folder '\ExportedData'"); else WriteToStausLogFile(@"Merged e-mails are created in folder '\ExportedData'");
+                    WriteLogMessage(sTempLogTwo);
+                    if (bCancelling) WriteLogMessage(@"Merged e-mails are created in folder '\ExportedData'"); else WriteLogMessage(@"Merged e-mails are created in folder '\ExportedData'");
                 }
                 catch (Exception MExx098)
                 {
@@ -278,12 +278,12 @@ namespace PSTConverterWizard
                 }
                 cAutoDownloaded_Close();
                 TopMostMessageBox.Show(sFinalStatus, sCaption);
-                if (bShowCorruptDialog)
+                if (blnErrorOccurred)
                 {
                     sFinalStatus = @"Some items didn't move to PST properly and are corrupted.  You should cancel and then attempt to repair manually using Outlook's inbox repair tool.  Consult Outlook's inbox repair documentation for more information.";
                     DialogResult dr = TopMostMessageBox.Show(sFinalStatus, sCaption);
                 }
-                string strSelectedFile = strLogFilePath_Directory + @"\MigrationLogFile.Log";
+                string strSelectedFile = strLogFolderPath + @"\MigrationLogFile.Log";
                 if (File.Exists(strSelectedFile))
                 {
                     System.Diagnostics.Process strus = System.Diagnostics.Process.Start(@"explorer.exe", "\"" + strSelectedFile + "\"");

@@ -42,7 +42,7 @@ namespace PSTConverterWizard
 						string strTargetDirectoryPath = textLocation.Text; // This will be target directory name
 						strPSTMailBoxName = string.Empty;
 
-						if (bISMboxMode || strMBoxFileName.IndexOf(StringTable.Get(42534), 0, StringComparison.OrdinalIgnoreCase) == 0)
+						if (bISMboxMode || strMBoxFileName.IndexOf(StringStore.Get(42534), 0, StringComparison.OrdinalIgnoreCase) == 0)
 						{
                             try
                             {
@@ -68,7 +68,7 @@ namespace PSTConverterWizard
 							// In this mode each source file gets its own subfolder under the
 							// target, named after the file. CreateDirectory does nothing if the
 							// folder already exists.
-							strTargetDirectoryPath = textLocation.Text + StringTable.Get(3417) + strMBoxFileName;
+							strTargetDirectoryPath = textLocation.Text + StringStore.Get(3417) + strMBoxFileName;
 							DirectoryInfo di = System.IO.Directory.CreateDirectory(strTargetDirectoryPath);
 							di = null;
 						}
@@ -88,19 +88,19 @@ namespace PSTConverterWizard
 				// The wording reports whether the run was stopped or finished, because the stop
 				// flag stays set after the loop ends.
 				if (bISLiveMode)
-					strMessage = StringTable.Get(42738);
+					strMessage = StringStore.Get(42738);
 				else
-					strMessage = StringTable.Get(42777);
-                strMessage = strMessage + StringTable.Get(42846) + textLocation.Text.Trim();
+					strMessage = StringStore.Get(42777);
+                strMessage = strMessage + StringStore.Get(42846) + textLocation.Text.Trim();
 
 				try
 				{
-                    string strScanFileString = StringTable.Get(42913) + textLocation.Text.Trim();
-                    eFCS_ScanFileWriteString(strScanFileString);
+                    string strScanFileString = StringStore.Get(42913) + textLocation.Text.Trim();
+                    WriteLogMessage(strScanFileString);
                     if (bISLiveMode)
-                        eFCS_ScanFileWriteString(StringTable.Get(42952));
+                        WriteLogMessage(StringStore.Get(42952));
                     else
-                        eFCS_ScanFileWriteString(StringTable.Get(43007));
+                        WriteLogMessage(StringStore.Get(43007));
                 }
 				catch
 				{
@@ -111,19 +111,19 @@ namespace PSTConverterWizard
 				// user reads the result.
 				CloseScanFile();
                 DialogResult resultViewScanFile = TopMostMessageBox.Show(strMessage, this.strMessageBoxString);
-				if (bIsEvaluation)
+				if (blnErrorOccurred)
 				{
-					strMessage = StringTable.Get(43092);
+					strMessage = StringStore.Get(43092);
 					TopMostMessageBox.Show(strMessage, this.strMessageBoxString);
 				}
 
 				// The extra file is opened only if it exists, and the target folder only if it
 				// still exists, so Process.Start is never given a missing path.
-				string strMoveBatchesName = m_strSTMExportLocationPath + StringTable.Get(4046);
+				string strMoveBatchesName = strLogFolderPath + StringStore.Get(4046);
 				if (File.Exists(strMoveBatchesName))
-					System.Diagnostics.Process.Start(StringTable.Get(43362), strMoveBatchesName);
+					System.Diagnostics.Process.Start(StringStore.Get(43362), strMoveBatchesName);
 				if (Directory.Exists(strExportLocation))
-					System.Diagnostics.Process.Start(StringTable.Get(43362), strExportLocation);
+					System.Diagnostics.Process.Start(StringStore.Get(43362), strExportLocation);
 			}
 			catch (Exception geterror)
 			{
@@ -160,7 +160,7 @@ namespace PSTConverterWizard
 
 						// Every file is written to the target folder itself, and the mailbox name
 						// becomes its relative path under the source folder.
-						if (bISMboxMode || strMBoxFileName.IndexOf(StringTable.Get(42534), 0, StringComparison.OrdinalIgnoreCase) == 0)
+						if (bISMboxMode || strMBoxFileName.IndexOf(StringStore.Get(42534), 0, StringComparison.OrdinalIgnoreCase) == 0)
 						{
                             try
                             {
@@ -185,7 +185,7 @@ namespace PSTConverterWizard
 							if (last3 != -1)
 							{
 								strMBoxFileName = srcMboxFiles[i].ToString().Substring(last3 + 1);
-								strTargetDirectoryPath = textLocation.Text + StringTable.Get(3417) + strMBoxFileName + StringTable.Get(5969);
+								strTargetDirectoryPath = textLocation.Text + StringStore.Get(3417) + strMBoxFileName + StringStore.Get(5969);
                                 // If the folder for this file already exists, the writer is not
                                 // replaced, and the file's items go to whichever writer is still
                                 // open.
@@ -194,7 +194,7 @@ namespace PSTConverterWizard
                                     DirectoryInfo di = System.IO.Directory.CreateDirectory(strTargetDirectoryPath);
 
                                     //Destination MBOX file name
-                                    strMboxDestinationFile = textLocation.Text + StringTable.Get(3417) + strMBoxFileName;
+                                    strMboxDestinationFile = textLocation.Text + StringStore.Get(3417) + strMBoxFileName;
 
                                     // An existing destination file is never overwritten. In that
                                     // case the writer from the previous file stays in place.
@@ -225,25 +225,25 @@ namespace PSTConverterWizard
 
 				string strMessage;
 				if (bISLiveMode)
-					strMessage = StringTable.Get(42738);
+					strMessage = StringStore.Get(42738);
 				else
-					strMessage = StringTable.Get(42777);
+					strMessage = StringStore.Get(42777);
 				string strLocation = textLocation.Text.Trim();
 				// When nSaveType is 18, a different location wording is used in the completion
 				// message.
 				if (nSaveType == 18)
-					strMessage = strMessage + StringTable.Get(56901) + strLocation;
+					strMessage = strMessage + StringStore.Get(56901) + strLocation;
 				else
-					strMessage = strMessage + StringTable.Get(57026) + strLocation;
+					strMessage = strMessage + StringStore.Get(57026) + strLocation;
 
 				try
 				{
-                    string strScanFileString = StringTable.Get(42913) + textLocation.Text.Trim();
-                    eFCS_ScanFileWriteString(strScanFileString);
+                    string strScanFileString = StringStore.Get(42913) + textLocation.Text.Trim();
+                    WriteLogMessage(strScanFileString);
                     if (bISLiveMode)
-                        eFCS_ScanFileWriteString(StringTable.Get(42952));
+                        WriteLogMessage(StringStore.Get(42952));
                     else
-                        eFCS_ScanFileWriteString(StringTable.Get(43007));
+                        WriteLogMessage(StringStore.Get(43007));
                 }
 				catch
 				{
@@ -252,17 +252,17 @@ namespace PSTConverterWizard
 				string strExportLocation = textLocation.Text;
 				CloseScanFile();
                 TopMostMessageBox.Show(strMessage, this.strMessageBoxString);
-				if (bIsEvaluation)
+				if (blnErrorOccurred)
 				{
-					strMessage = StringTable.Get(43092);
+					strMessage = StringStore.Get(43092);
 					DialogResult resultEvaluation = TopMostMessageBox.Show(strMessage, this.strMessageBoxString);
 				}
 
-				string strMoveBatchesName = m_strSTMExportLocationPath + StringTable.Get(4046);
+				string strMoveBatchesName = strLogFolderPath + StringStore.Get(4046);
 				if (File.Exists(strMoveBatchesName))
-					System.Diagnostics.Process.Start(StringTable.Get(43362), strMoveBatchesName);
+					System.Diagnostics.Process.Start(StringStore.Get(43362), strMoveBatchesName);
 				if (Directory.Exists(strExportLocation))
-					System.Diagnostics.Process.Start(StringTable.Get(43362), strExportLocation);
+					System.Diagnostics.Process.Start(StringStore.Get(43362), strExportLocation);
 			}
 			catch (Exception geterror)
 			{

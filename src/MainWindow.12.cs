@@ -32,7 +32,7 @@ namespace PSTConverterWizard
                     try
                     {
                         bool miMapiMode = false;
-                        await edbInstance.OpenDatabaseAsync(line, miMapiMode);
+                        await ConnectionProvider.OpenDatabaseAsync(line, miMapiMode);
 
                     }
                     catch (EsentDatabaseDirtyShutdownException)
@@ -46,13 +46,13 @@ namespace PSTConverterWizard
                     }
 
                     // This block also runs after an open failure was reported above, since only a
-                    // null edbInstance skips it.
-                    if (edbInstance != null)
+                    // null ConnectionProvider skips it.
+                    if (ConnectionProvider != null)
                     {
                         mbISStoreConverted = true;
                         miMapiFormStore = 1;
-                        ConnectDB(line, ref sw, "", false, line, -1, -1);
-                        foreach (StoreDBContainersTable sdct in mllstStoreDBContainersTable)
+                        ConnectDB(line, ref sw, "", false, line, -1, -1, false, "");
+                        foreach (StoreDBContainersTable sdct in StoreDBContainerArray)
                         {
                             string QWE = sdct.szLabel;
                             char CC = '\0';
@@ -65,7 +65,7 @@ namespace PSTConverterWizard
                             if (sdct.iParentContainerID == -2 && sdct.szLabel != null && QWE != "Common View")
                             {
 
-                                AddInbox(tnRootPST, -2, sdct.iAccountID);
+                                FillChildDrill(tnRootPST, -2, sdct.iAccountID);
                             }
                             QWE = null;
                         }
@@ -118,7 +118,7 @@ namespace PSTConverterWizard
                                 // The tree view is updated through Invoke so the node is added on
                                 // its UI thread; the new node is then read from newNode, so that
                                 // field must be set by Add1 before Invoke returns.
-                                object objReturn = tvFolders.Invoke(new Add(Add1), new object[] { tnRootPST, szMsgStoreFolderName, 6, 6 });
+                                object objReturn = treeViewOutlookData.Invoke(new Add(Add1), new object[] { tnRootPST, szMsgStoreFolderName, 6, 6 });
 
                                 TreeNode tnStore = newNode;
 

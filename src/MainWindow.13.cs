@@ -124,16 +124,16 @@ namespace PSTConverterWizard
                                                         System.Environment.MachineName,
                                                         21,
                                                         21});
-                                            // this.hRoot is read only after the Invoke has
+                                            // this.newNode is read only after the Invoke has
                                             // returned, so the value passed as the parent is the
                                             // one current after the machine node was added.
-                                            System.Windows.Forms.TreeNode hRoot = this.hRoot;
+                                            System.Windows.Forms.TreeNode hRoot = this.newNode;
                                             this.treeViewOutlookData.Invoke(new Add(this.Add1), new object[] {
                                                         hRoot,
                                                         this.strSourceDirectory,
                                                         0,
                                                         0});
-                                            hRoot = this.hRoot;
+                                            hRoot = this.newNode;
                                             this.PSTFiles.Clear();
                                             this.StoreContainers.Clear();
                                             this.StoreDBContainerArray.Clear();
@@ -226,13 +226,13 @@ namespace PSTConverterWizard
                                 System.Environment.MachineName,
                                 21,
                                 21});
-                    System.Windows.Forms.TreeNode hRootNode = this.hRoot;
+                    System.Windows.Forms.TreeNode hRootNode = this.newNode;
                     this.treeViewOutlookData.Invoke(new Add(this.Add1), new object[] {
                                 hRootNode,
                                 this.strSourceDirectory,
                                 0,
                                 0});
-                    hRootNode = this.hRoot;
+                    hRootNode = this.newNode;
                     this.PSTFiles.Clear();
                     this.StoreContainers.Clear();
                     this.StoreDBContainerArray.Clear();
@@ -266,13 +266,13 @@ namespace PSTConverterWizard
                                         System.Environment.MachineName,
                                         21,
                                         21});
-                            System.Windows.Forms.TreeNode hRoot = this.hRoot;
+                            System.Windows.Forms.TreeNode hRoot = this.newNode;
                             this.treeViewOutlookData.Invoke(new Add(this.Add1), new object[] {
                                         hRoot,
                                         this.strSourceDirectory,
                                         0,
                                         0});
-                            hRoot = this.hRoot;
+                            hRoot = this.newNode;
                             for (int i = 0; (i < iFileCount); i = (i + 1))
                             {
                                 string strExt;
@@ -350,7 +350,7 @@ namespace PSTConverterWizard
                                                 // matches the file name is skipped.
                                                 if (dbContainer3.iParentContainerID == -2 && dbContainer3.szLabel != null && szLabel != strFileName)
                                                 {
-                                                    this.BackupStructureToTree(hRoot, -2, dbContainer3.iAccountID);
+                                                    this.FillChildDrill(hRoot, -2, dbContainer3.iAccountID);
                                                 }
                                             }
                                         }
@@ -367,7 +367,7 @@ namespace PSTConverterWizard
                                                     strFileName,
                                                     19,
                                                     20});
-                                        System.Windows.Forms.TreeNode firstPST = this.hRoot;
+                                        System.Windows.Forms.TreeNode firstPST = this.newNode;
                                         firstPST = null;
                                     }
                                     strFileName = null;

@@ -62,11 +62,11 @@ namespace PSTConverterWizard
                             }
                             if (strRowCategory.ToLower().EndsWith(".ldb"))
                             {
-                                c7e58e5195140c5dcb81976c90a60f5ab.Invoke(new Add(Add1), new object[] { hItemParent, strFileName, 3, 3 });
+                                treeViewOutlookData.Invoke(new Add(Add1), new object[] { hItemParent, strFileName, 3, 3 });
                             }
                             else
                             {
-                                c7e58e5195140c5dcb81976c90a60f5ab.Invoke(new Add(Add1), new object[] { hItemParent, strFileName, 19, 20 });
+                                treeViewOutlookData.Invoke(new Add(Add1), new object[] { hItemParent, strFileName, 19, 20 });
                             }
                         }
                     }
@@ -105,7 +105,7 @@ namespace PSTConverterWizard
                             if (iAt == -1 && szSubFolder.Length > 0)
                             {
                                 blValidFolder = false;
-                                c7e58e5195140c5dcb81976c90a60f5ab.Invoke(new Add(Add1), new object[] { hItemParent, strDirName, 6, 6 });
+                                treeViewOutlookData.Invoke(new Add(Add1), new object[] { hItemParent, strDirName, 6, 6 });
                             }
                         }
                         if (blValidFolder)
@@ -141,20 +141,20 @@ namespace PSTConverterWizard
                                     // when other store types sit below it.
                                     if (szFilename.ToLower().EndsWith(".ldb"))
                                     {
-                                        c7e58e5195140c5dcb81976c90a60f5ab.Invoke(new Add(Add1), new object[] { hItemParent, strDirName, 3, 3 });
+                                        treeViewOutlookData.Invoke(new Add(Add1), new object[] { hItemParent, strDirName, 3, 3 });
                                     }
                                     else if (strDirName.IndexOf(Translate.Instance.Key("strLocalStore"), 0, StringComparison.OrdinalIgnoreCase) != -1)
                                     {
-                                        c7e58e5195140c5dcb81976c90a60f5ab.Invoke(new Add(Add1), new object[] { hItemParent, strDirName, 6, 6 });
+                                        treeViewOutlookData.Invoke(new Add(Add1), new object[] { hItemParent, strDirName, 6, 6 });
                                     }
                                     else
                                     {
-                                        c7e58e5195140c5dcb81976c90a60f5ab.Invoke(new Add(Add1), new object[] { hItemParent, strDirName, 19, 20 });
+                                        treeViewOutlookData.Invoke(new Add(Add1), new object[] { hItemParent, strDirName, 19, 20 });
                                     }
                                     // The node that Add1 has just created is read back from the
                                     // shared field, so this line must stay after the Invoke; the
                                     // recursion then hangs subfolders under that node.
-                                    TreeNode st = cc496fb13aa1ede3c68e446b15a19c66a;
+                                    TreeNode st = newNode;
                                     DrillNodeForMultipleStoreFiles(strRowCategory, st);
                                 }
                             }
@@ -231,8 +231,8 @@ namespace PSTConverterWizard
                     // call adds a duplicate sibling.
                     if (!hItemParent.Nodes.ContainsKey(strName1))
                     {
-                        c7e58e5195140c5dcb81976c90a60f5ab.Invoke(new Add(Add1), new object[] { hItemParent, strName1, iImage, iImage });
-                        t = cc496fb13aa1ede3c68e446b15a19c66a;
+                        treeViewOutlookData.Invoke(new Add(Add1), new object[] { hItemParent, strName1, iImage, iImage });
+                        t = newNode;
                     }
                     else
                     {
@@ -269,7 +269,7 @@ namespace PSTConverterWizard
                 int index = -1;
                 // Finds the first entry of this account that has no tree node yet. If none exists,
                 // index ends on the last entry and only that entry is checked below.
-                foreach (StoreDBContainersTable r in c4d0dda8e31a5d316aef5ee7c7526a85e)
+                foreach (StoreDBContainersTable r in StoreDBContainerArray)
                 {
                     index++;
                     if (r.hItemDB == null && r.iAccountID == iAccountID) // donot re add the items again
@@ -279,7 +279,7 @@ namespace PSTConverterWizard
                 }
                 bool blStart = false;
                 int indexNew = -1;
-                foreach (StoreDBContainersTable r in c4d0dda8e31a5d316aef5ee7c7526a85e)
+                foreach (StoreDBContainersTable r in StoreDBContainerArray)
                 {
                     indexNew++;
                     // Once the start index is reached, blStart keeps every later entry in play;
@@ -335,8 +335,8 @@ namespace PSTConverterWizard
                                 // A parent ID of -2 marks the account rows added by ConnectDB, so
                                 // accounts always get image 22 whatever their name matches.
                                 if (iParentContainerID == -2) iImage = 22;
-                                c7e58e5195140c5dcb81976c90a60f5ab.Invoke(new Add(Add1), new object[] { hItemParent, szText, iImage, iImage });
-                                tNode = cc496fb13aa1ede3c68e446b15a19c66a;
+                                treeViewOutlookData.Invoke(new Add(Add1), new object[] { hItemParent, szText, iImage, iImage });
+                                tNode = newNode;
                                 // Storing the node marks the entry as placed, which is what the
                                 // first loop uses to skip entries already added.
                                 r.hItemDB = tNode;
@@ -385,7 +385,7 @@ namespace PSTConverterWizard
                 tables.Add(Folder.RootFolder);
                 try
                 {
-                    foreach (DBRow row in c9d8aacaec1085c621cb84c4c8e30f600.Rows(Folder.RootFolder, ""))
+                    foreach (DBRow row in ConnectionProvider.Rows(Folder.RootFolder, ""))
                     {
                         try
                         {
@@ -443,7 +443,7 @@ namespace PSTConverterWizard
                                 }
                                 s.szLabel = displayName;
                                 s.hItemDB = null;
-                                LinkedListNode<StoreDBContainersTable> cseNew = c4d0dda8e31a5d316aef5ee7c7526a85e.AddLast(s);
+                                LinkedListNode<StoreDBContainersTable> cseNew = StoreDBContainerArray.AddLast(s);
                             }
 
                         }
@@ -455,7 +455,7 @@ namespace PSTConverterWizard
                 tables.Add(Folder.StoreFolder);
                 try
                 {
-                    foreach (DBRow row in c9d8aacaec1085c621cb84c4c8e30f600.Rows(Folder.StoreFolder, ""))
+                    foreach (DBRow row in ConnectionProvider.Rows(Folder.StoreFolder, ""))
                     {
                         try
                         {
@@ -513,7 +513,7 @@ namespace PSTConverterWizard
                                 s.hItemDB = null;
                                 // Rows are appended in table order, and FillChildDrill relies on
                                 // that order when it searches for its start position.
-                                c4d0dda8e31a5d316aef5ee7c7526a85e.AddLast(s);
+                                StoreDBContainerArray.AddLast(s);
                             }
                         }
                         catch
@@ -542,9 +542,9 @@ namespace PSTConverterWizard
                         List<string> aTable = tables;
                         if (aTable.Count == 0)
                         {
-                            aTable = c9d8aacaec1085c621cb84c4c8e30f600.Tables;
+                            aTable = ConnectionProvider.Tables;
                         }
-                        foreach (DBRow row in c9d8aacaec1085c621cb84c4c8e30f600.Rows(Folder.StoreFolder, ""))
+                        foreach (DBRow row in ConnectionProvider.Rows(Folder.StoreFolder, ""))
                         {
                             try
                             {

@@ -1,5 +1,3 @@
-using PSTConverterWizard.Interfaces;
-using PSTConverterWizard.Views;
 using System;
 using System.Management;
 using System.Timers;

@@ -208,7 +208,7 @@ namespace PSTConverterWizard
                 // closes.
                 ResetControlsToDefault();
                 DialogResult dsuccmsg = TopMostMessageBox.Show(sSuccessMsg, StrBoxHeaderText);
-                if (bExportErrorsFound == true)
+                if (blnErrorOccurred == true)
                 {
                     sSuccessMsg = "Some items could not be exported. Please check the log file for details.";
                     TopMostMessageBox.Show(sSuccessMsg, StrBoxHeaderText);

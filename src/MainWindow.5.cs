@@ -4,7 +4,6 @@ using System.IO;
 using System.Threading;
 using System.ServiceProcess;
 using MailBee.ImapMail;
-using MailBee.Mime;
 using MailBee;
 using System.Diagnostics;
 using Chilkat;
@@ -56,12 +55,12 @@ namespace PSTConverterWizard
 							}
 							
 							imap.Ssl = true;
-							imap.Port = imapPortNo;
-							success = imap.Connect(imapHostName);
+							imap.Port = intLocalPort;
+							success = imap.Connect(strDestIMAPAddress);
 							
 							bool blnSuccess = true;
 							if (success == true) {
-								blnSuccess = imap.Login(imapUserName, imapPassword);
+								blnSuccess = imap.Login(strDestEmailAddress, strDestEmailPassword);
 
 								if (blnSuccess == true) {
 									// isAllMailMigration set during an earlier file ends the loop
@@ -210,9 +209,9 @@ namespace PSTConverterWizard
 								imapFolderName = srcMboxFiles[i].ToString().Substring(indPos + 1);
 							}
 
-							if (imapMode == (int)IMAPServerMode.CLI_MODE_AUTO)
+							if (intMigrationMethod == (int)IMAPServerMode.CLI_MODE_AUTO)
 							{
-								imapClient = new Aspose.Email.Clients.Imap.ImapClient(imapHostName, imapPortNo, imapUserName, imapPassword);
+								imapClient = new Aspose.Email.Clients.Imap.ImapClient(strDestIMAPAddress, intLocalPort, strDestEmailAddress, strDestEmailPassword);
 								// Timeout is in milliseconds, so 400000 is 400 seconds.
 								imapClient.Timeout = 400000;
 
@@ -273,9 +272,9 @@ namespace PSTConverterWizard
 									// If connect or login fails, nothing signals it.
 									// ReadFolderStructure still runs below with the unconnected
 									// client.
-									if (mailBeeClient.Connect(imapHostName, imapPortNo))
+									if (mailBeeClient.Connect(strDestIMAPAddress, intLocalPort))
 									{
-										if (mailBeeClient.Login(imapUserName, imapPassword))
+										if (mailBeeClient.Login(strDestEmailAddress, strDestEmailPassword))
 										{
 											if (!isIMAPSrcRoot)
 											{
@@ -321,7 +320,7 @@ namespace PSTConverterWizard
 												if (isDebugLogEnabled)
 												{
 													mailBeeClient.Log.Enabled = true;
-													mailBeeClient.Log.Filename = logFilePath + "\\" + "Imapclient.log";
+													mailBeeClient.Log.Filename = strLogFolderPath + "\\" + "Imapclient.log";
 													// Caps the debug log at 5 * 1024 * 1024 = 5242880
 													// bytes.
 													mailBeeClient.Log.MaxSize = 5 * 1024 * 1024; // log limit 5MB
@@ -337,7 +336,7 @@ namespace PSTConverterWizard
 
 							cmnSubDestFolder = srcMboxFiles[i].ToString();
 							// Exactly one of imapClient and mailBeeClient is used, depending on
-							// imapMode. The other is passed as null or as an unused instance.
+							// intMigrationMethod. The other is passed as null or as an unused instance.
 							await ReadFolderStructure(
 								(int)ImportType.UNIX_MAILBOX,
 								null,
@@ -351,9 +350,9 @@ namespace PSTConverterWizard
 
 							try
 							{
-								// Releases only the client that matches imapMode, the same test
+								// Releases only the client that matches intMigrationMethod, the same test
 								// used to pick it above.
-								if (imapMode == (int)IMAPServerMode.CLI_MODE_AUTO)
+								if (intMigrationMethod == (int)IMAPServerMode.CLI_MODE_AUTO)
 									imapClient.Dispose();
 								else
 									mailBeeClient.Disconnect();
@@ -437,13 +436,13 @@ namespace PSTConverterWizard
 
 
 				DialogResult rez = TopMostMessageBox.Show(strT, MAIN_APP_TITLE);
-				if (ViewLogFile)
+				if (blnErrorOccurred)
 				{
 					strT = MSG_WANT_TOVIEWDETAILEDLOGINFO;
 					TopMostMessageBox.Show(strT, MAIN_APP_TITLE);
 				}
 
-				string strLogFile = logFilePath + "\\" + LOG_FILE_NAME;
+				string strLogFile = strLogFolderPath + "\\" + LOG_FILE_NAME;
 				// The log opens in Notepad whenever the file exists, whatever was answered in the
 				// view-log prompt.
 				if (File.Exists(strLogFile))

@@ -5,7 +5,6 @@ using System.IO;
 using System.Resources;
 using System.Windows.Forms;
 using System.Security.Principal;
-using Wizard;
 #endregion
 
 namespace PSTConverterWizard
@@ -52,7 +51,7 @@ namespace PSTConverterWizard
                         // Cleared per item so a profile from an earlier mailbox never carries into
                         // a later folder item.
                         strFilterProfile = string.Empty;
-                        if (blnDistributeMessage || strSourceExtension.IndexOf(A.Z.C(42534), 0, StringComparison.OrdinalIgnoreCase) == 0)
+                        if (blnDistributeMessage || strSourceExtension.IndexOf(StringStore.Get(42534), 0, StringComparison.OrdinalIgnoreCase) == 0)
                         {
                             // Mailbox
                             try
@@ -78,7 +77,7 @@ namespace PSTConverterWizard
                             }
                             else
                             {
-                                strEnterTargetFolderNew = typeEnterTargetPathFolderBox.Text + A.Z.C(3417) + strSourceExtension;
+                                strEnterTargetFolderNew = typeEnterTargetPathFolderBox.Text + StringStore.Get(3417) + strSourceExtension;
                                 // Each non-mailbox source gets its own subfolder named after its
                                 // last path segment unless the single-folder option is checked.
                                 DirectoryInfo dirNew = Directory.CreateDirectory(strEnterTargetFolderNew);
@@ -95,24 +94,24 @@ namespace PSTConverterWizard
                 // the target folder.
                 if (blnScanFlagV)
                 {
-                    strConvertModeDesc = A.Z.C(42738);
+                    strConvertModeDesc = StringStore.Get(42738);
                 }
                 else
                 {
-                    strConvertModeDesc = A.Z.C(42777);
+                    strConvertModeDesc = StringStore.Get(42777);
                 }
-                strConvertModeDesc += A.Z.C(42846) + typeEnterTargetPathFolderBox.Text.Trim();
+                strConvertModeDesc += StringStore.Get(42846) + typeEnterTargetPathFolderBox.Text.Trim();
                 try
                 {
-                    String strCmdLine = A.Z.C(42913) + typeEnterTargetPathFolderBox.Text.Trim();
-                    UpdateUI(strCmdLine);
+                    String strCmdLine = StringStore.Get(42913) + typeEnterTargetPathFolderBox.Text.Trim();
+                    WriteLogMessage(strCmdLine);
                     if (blnScanFlagV)
                     {
-                        UpdateUI(A.Z.C(42952));
+                        WriteLogMessage(StringStore.Get(42952));
                     }
                     else
                     {
-                        UpdateUI(A.Z.C(43007));
+                        WriteLogMessage(StringStore.Get(43007));
                     }
                     strCmdLine = null;
                 }
@@ -126,19 +125,19 @@ namespace PSTConverterWizard
                 // The error notice appears only after the summary has been dismissed.
                 if (this.blnErrorOccurred)
                 {
-                    strConvertModeDesc = A.Z.C(43092);
+                    strConvertModeDesc = StringStore.Get(43092);
                     DialogResult drDisplayErrorLog = MainWindow.TopMostMessageBox.Show(strConvertModeDesc, this.strMessageBoxCaption);
                 }
-                string strLogFile = this.strSuiteLogFolder + A.Z.C(4046);
+                string strLogFile = this.strLogFolderPath + StringStore.Get(4046);
                 // The log and the folder are opened only if they exist, so a run that wrote
                 // nothing does not start a process on a missing path.
                 if (File.Exists(strLogFile))
                 {
-                    Process prcConvert = Process.Start(A.Z.C(43362), strLogFile);
+                    Process prcConvert = Process.Start(StringStore.Get(43362), strLogFile);
                 }
                 if (Directory.Exists(strTargetFolder))
                 {
-                    Process prcConvert = Process.Start(A.Z.C(43362), strTargetFolder);
+                    Process prcConvert = Process.Start(StringStore.Get(43362), strTargetFolder);
                 }
             }
             catch (Exception ex)
@@ -175,7 +174,7 @@ namespace PSTConverterWizard
                         }
                         string strEnterTargetFolderNew = typeEnterTargetPathFolderBox.Text;
                         strFilterProfile = string.Empty;
-                        if (blnDistributeMessage || strSourceExtension.IndexOf(A.Z.C(42534), 0, StringComparison.OrdinalIgnoreCase) == 0)
+                        if (blnDistributeMessage || strSourceExtension.IndexOf(StringStore.Get(42534), 0, StringComparison.OrdinalIgnoreCase) == 0)
                         {
                             // Mailbox
                             try
@@ -200,7 +199,7 @@ namespace PSTConverterWizard
                             }
                             else
                             {
-                                strEnterTargetFolderNew = typeEnterTargetPathFolderBox.Text + A.Z.C(3417) + strSourceExtension;
+                                strEnterTargetFolderNew = typeEnterTargetPathFolderBox.Text + StringStore.Get(3417) + strSourceExtension;
                                 // Creating an existing directory does not fail, so rerunning into
                                 // the same target reuses the subfolder.
                                 DirectoryInfo dirNew = Directory.CreateDirectory(strEnterTargetFolderNew);
@@ -214,24 +213,24 @@ namespace PSTConverterWizard
                 string strConvertModeDesc;
                 if (blnScanFlagV)
                 {
-                    strConvertModeDesc = A.Z.C(42738);
+                    strConvertModeDesc = StringStore.Get(42738);
                 }
                 else
                 {
-                    strConvertModeDesc = A.Z.C(42777);
+                    strConvertModeDesc = StringStore.Get(42777);
                 }
-                strConvertModeDesc += A.Z.C(42846) + typeEnterTargetPathFolderBox.Text.Trim();
+                strConvertModeDesc += StringStore.Get(42846) + typeEnterTargetPathFolderBox.Text.Trim();
                 try
                 {
-                    String strCmdLine = A.Z.C(42913) + typeEnterTargetPathFolderBox.Text.Trim();
-                    UpdateUI(strCmdLine);
+                    String strCmdLine = StringStore.Get(42913) + typeEnterTargetPathFolderBox.Text.Trim();
+                    WriteLogMessage(strCmdLine);
                     if (blnScanFlagV)
                     {
-                        UpdateUI(A.Z.C(42952));
+                        WriteLogMessage(StringStore.Get(42952));
                     }
                     else
                     {
-                        UpdateUI(A.Z.C(43007));
+                        WriteLogMessage(StringStore.Get(43007));
                     }
                     strCmdLine = null;
                 }
@@ -243,18 +242,18 @@ namespace PSTConverterWizard
                 MainWindow.TopMostMessageBox.Show(strConvertModeDesc, this.strMessageBoxCaption);
                 if (this.blnErrorOccurred)
                 {
-                    strConvertModeDesc = A.Z.C(43092);
+                    strConvertModeDesc = StringStore.Get(43092);
                     DialogResult drDisplayErrorLog = MainWindow.TopMostMessageBox.Show(strConvertModeDesc, this.strMessageBoxCaption);
                 }
-                string strLogFile = this.strSuiteLogFolder + A.Z.C(4046);
+                string strLogFile = this.strLogFolderPath + StringStore.Get(4046);
                 if (File.Exists(strLogFile))
                 {
                     // Opens the log only when the file exists.
-                    Process prcConvert = Process.Start(A.Z.C(43362), strLogFile);
+                    Process prcConvert = Process.Start(StringStore.Get(43362), strLogFile);
                 }
                 if (Directory.Exists(strTargetFolder))
                 {
-                    Process prcConvert = Process.Start(A.Z.C(43362), strTargetFolder);
+                    Process prcConvert = Process.Start(StringStore.Get(43362), strTargetFolder);
                 }
             }
             catch (Exception ex)

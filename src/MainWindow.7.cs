@@ -138,16 +138,16 @@ namespace PSTConverterWizard
                 try
                 {
                     var strOpenLogsFolderMsg = Encoding.ASCII.GetString(Convert.FromBase64String(Convert.ToString(objMigAppDB.getGlobalSetting(15067)))) + ImportFilePathTxt.Text.Trim();
-                    AttachLogFiles(strOpenLogsFolderMsg);
+                    WriteLogMessage(strOpenLogsFolderMsg);
                     if (bIsHookExists == true)
                     {
                         // This is the only log line that records whether the user stopped the job
                         // or it ran to completion.
-                        AttachLogFiles("Migration was stopped by the user.");
+                        WriteLogMessage("Migration was stopped by the user.");
                     }
                     else
                     {
-                        AttachLogFiles("Migration completed successfully.");
+                        WriteLogMessage("Migration completed successfully.");
                     }
                     strOpenLogsFolderMsg = null;
                 }
@@ -158,7 +158,7 @@ namespace PSTConverterWizard
                 UnmarkAllCheckBox();
                 DialogResult dlgResult = TopMostMessageBox.Show(strMigCompletionMessage, strMessageBoxCaption);
 
-                if (bIsThunderbird == true)
+                if (blnErrorOccurred == true)
                 {
                     strMigCompletionMessage = "Please check the converted files in the output folder.";
                     dlgResult = TopMostMessageBox.Show(strMigCompletionMessage, strMessageBoxCaption);
@@ -279,14 +279,14 @@ namespace PSTConverterWizard
                 try
                 {
                     var strOpenLogsFolderMsg = Encoding.ASCII.GetString(Convert.FromBase64String(Convert.ToString(objMigAppDB.getGlobalSetting(15067)))) + ImportFilePathTxt.Text.Trim();
-                    AttachLogFiles(strOpenLogsFolderMsg);
+                    WriteLogMessage(strOpenLogsFolderMsg);
                     if (bIsHookExists == true)
                     {
-                        AttachLogFiles("Migration was stopped by the user.");
+                        WriteLogMessage("Migration was stopped by the user.");
                     }
                     else
                     {
-                        AttachLogFiles("Migration completed successfully.");
+                        WriteLogMessage("Migration completed successfully.");
                     }
                     strOpenLogsFolderMsg = null;
                 }
@@ -294,7 +294,7 @@ namespace PSTConverterWizard
                 string strFolderPath = ImportFilePathTxt.Text;
                 UnmarkAllCheckBox();
                 DialogResult dlgResult = TopMostMessageBox.Show(strMigCompletionMessage, strMessageBoxCaption);
-                if (bIsThunderbird == true)
+                if (blnErrorOccurred == true)
                 {
                     strMigCompletionMessage = "Please check the converted files in the output folder.";
                     dlgResult = TopMostMessageBox.Show(strMigCompletionMessage, strMessageBoxCaption);

@@ -114,11 +114,11 @@ namespace PSTConverterWizard
                     // The output path is recorded first, then the notice that matches the isPDF
                     // result.
                     string path = ZenreVia.GST.get("outPath") + txtDestFile.Text.Trim();
-                    UpdateOutputFilePath(path);
+                    WriteLogMessage(path);
                     if (isPDF)
-                        UpdateOutputFilePath(ZenreVia.GST.get("PDFMd"));
+                        WriteLogMessage(ZenreVia.GST.get("PDFMd"));
                     else
-                        UpdateOutputFilePath(ZenreVia.GST.get("PDFFMd"));
+                        WriteLogMessage(ZenreVia.GST.get("PDFFMd"));
                 }
                 catch { }
 
@@ -130,7 +130,7 @@ namespace PSTConverterWizard
                 ClearFields();
 
                 DialogResult openOutPath = TopMostMessageBox.Show(strSuccessMsg, strTitle);
-                if (bflagCloudmigration)
+                if (blnErrorOccurred)
                 {
                     strSuccessMsg = ZenreVia.GST.get("LogMsg");
                     DialogResult logPath = TopMostMessageBox.Show(strSuccessMsg, strTitle);
@@ -138,7 +138,7 @@ namespace PSTConverterWizard
 
                 // The log opens only if the file exists, and the output folder only if it exists.
                 // Either may be missing after an empty run.
-                string strLogPath = strOutputPath + ZenreVia.GST.get("logfile");
+                string strLogPath = strLogFolderPath + ZenreVia.GST.get("logfile");
                 if (File.Exists(strLogPath))
                 {
                     System.Diagnostics.Process.Start("explorer.exe", strLogPath);
@@ -213,11 +213,11 @@ namespace PSTConverterWizard
                 try
                 {
                     string path = ZenreVia.GST.get("outPath") + txtDestFile.Text.Trim();
-                    UpdateOutputFilePath(path);
+                    WriteLogMessage(path);
                     if (isPDF)
-                        UpdateOutputFilePath(ZenreVia.GST.get("PDFMd"));
+                        WriteLogMessage(ZenreVia.GST.get("PDFMd"));
                     else
-                        UpdateOutputFilePath(ZenreVia.GST.get("PDFFMd"));
+                        WriteLogMessage(ZenreVia.GST.get("PDFFMd"));
                 }
                 catch { }
 
@@ -227,12 +227,12 @@ namespace PSTConverterWizard
 
                 TopMostMessageBox.Show(strSuccessMsg, strTitle);
 
-                if (bflagCloudmigration)
+                if (blnErrorOccurred)
                 {
                     DialogResult logPath = TopMostMessageBox.Show(ZenreVia.GST.get("LogMsg"), strTitle);
                 }
 
-                string strLogPath = strOutputPath + ZenreVia.GST.get("logfile");
+                string strLogPath = strLogFolderPath + ZenreVia.GST.get("logfile");
 
                 if (File.Exists(strLogPath))
                 {

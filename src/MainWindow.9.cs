@@ -8,15 +8,10 @@ using System.ServiceProcess;
 using System.Windows.Forms;
 using EseView;
 using MailBee;
-using MailBee.Mime;
 using MailBee.ImapMail;
-using MailBee.Pop3Mail;
-using MailBee.SmtpMail;
-using MailBee.AntiSpam;
 using Aspose.Email.Storage.Pst;
 using System.IO.Compression;
 using System.Linq;
-using System.Security.Policy;
 
 namespace PSTConverterWizard
 {
@@ -249,11 +244,11 @@ namespace PSTConverterWizard
           try
           {
             string strLog="Output folder: "+strExeDir;
-            this.UpdateActivityStatus(strLog);
+            this.WriteLogMessage(strLog);
             if (bItemChecked)
-              this.UpdateActivityStatus("Extraction stopped");
+              this.WriteLogMessage("Extraction stopped");
             else
-              this.UpdateActivityStatus("Extraction completed");
+              this.WriteLogMessage("Extraction completed");
             strLog=null;
           }
           catch(Exception){}

@@ -28,7 +28,7 @@ namespace PSTConverterWizard
             if (txtLogin.Text.Trim() != string.Empty && txtPassword.Text.Trim() != string.Empty)
             {
                 // Check for invalid destination folder
-                string strDestFolder = txtFolder.Text;
+                string strDestFolder = txtIMAPFoldername.Text;
 
                 try
                 {
@@ -148,7 +148,7 @@ namespace PSTConverterWizard
                                     if (oImap.CreateFolder(strDestFolder))
                                     {
                                         bolError = false;
-                                        Log(strDestFolder);
+                                        WriteLogMessage(strDestFolder);
 
                                         bolFailedAppendAdded = true;
                                     }
@@ -197,7 +197,7 @@ namespace PSTConverterWizard
                     try
                     {
                         // Check for invalid destination folder
-                        strDestFolder = txtFolder.Text;
+                        strDestFolder = txtIMAPFoldername.Text;
 
                         oImap = new Imap();
 
@@ -230,7 +230,7 @@ namespace PSTConverterWizard
                                         if (oImap.CreateFolder(strDestFolder))
                                         {
                                             bolError = false;
-                                            Log(strDestFolder);
+                                            WriteLogMessage(strDestFolder);
 
                                             bolFailedAppendAdded = true;
                                         }
@@ -263,7 +263,7 @@ namespace PSTConverterWizard
                     try
                     {
                         // Check for invalid destination folder
-                        strDestFolder = txtFolder.Text;
+                        strDestFolder = txtIMAPFoldername.Text;
 
                         oImap = new Imap();
 
@@ -296,7 +296,7 @@ namespace PSTConverterWizard
                                         if (oImap.CreateFolder(strDestFolder))
                                         {
                                             bolError = false;
-                                            Log(strDestFolder);
+                                            WriteLogMessage(strDestFolder);
 
                                             bolFailedAppendAdded = true;
                                         }
@@ -404,7 +404,7 @@ namespace PSTConverterWizard
                 }
 
                 // Check for invalid destination folder
-                string strDestFolder = txtFolder.Text;
+                string strDestFolder = txtIMAPFoldername.Text;
 
                 try
                 {
@@ -497,7 +497,7 @@ namespace PSTConverterWizard
 
                             strDestFolder = Strings.strIMAPFolderPrefix + strDestFolder;
                             client.CreateFolder(strDestFolder);
-                            Log(strDestFolder);
+                            WriteLogMessage(strDestFolder);
 
                             bolFailedAppendAdded = true;
                         }
@@ -527,7 +527,7 @@ namespace PSTConverterWizard
                     try
                     {
                         // Check for invalid destination folder
-                        strDestFolder = txtFolder.Text;
+                        strDestFolder = txtIMAPFoldername.Text;
 
                         // If the ImapClient constructor threw, client is still null. Dispose then
                         // throws a NullReferenceException, which the inner catch treats as a
@@ -550,7 +550,7 @@ namespace PSTConverterWizard
 
                                 strDestFolder = Strings.strIMAPFolderPrefix + strDestFolder;
                                 client.CreateFolder(strDestFolder);
-                                Log(strDestFolder);
+                                WriteLogMessage(strDestFolder);
 
                                 bolFailedAppendAdded = true;
                             }
@@ -600,7 +600,7 @@ namespace PSTConverterWizard
                         try
                         {
                             // Check for invalid destination folder
-                            strDestFolder = txtFolder.Text;
+                            strDestFolder = txtIMAPFoldername.Text;
 
                             client.Dispose();
                             client = new ImapClient(strDestIMAPAddress, intLocalPort, strDestEmailAddress, strDestEmailPassword);
@@ -620,7 +620,7 @@ namespace PSTConverterWizard
 
                                     strDestFolder = Strings.strIMAPFolderPrefix + strDestFolder;
                                     client.CreateFolder(strDestFolder);
-                                    Log(strDestFolder);
+                                    WriteLogMessage(strDestFolder);
 
                                     bolFailedAppendAdded = true;
                                 }

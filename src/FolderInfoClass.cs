@@ -1,0 +1,8 @@
+namespace PSTConverterWizard
+{
+    internal class FolderInfoClass
+    {
+        internal string FolderName;
+        internal string Parent;
+    }
+}

@@ -1,0 +1,7 @@
+namespace PSTConverterWizard
+{
+    internal enum IMAPServerMode
+    {
+        CLI_MODE_AUTO = 0,
+    }
+}

@@ -1,0 +1,10 @@
+namespace PSTConverterWizard
+{
+    internal enum OPIMType
+    {
+        Text,
+        Directory,
+        Info,
+        PkgInfo,
+    }
+}
