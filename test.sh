@@ -8,5 +8,5 @@ dovecot -c tests/dovecot.conf stop 2>/dev/null && sleep 2 || true
 rm -rf $imap && mkdir -p $imap/mail && chmod 777 $imap/mail
 openssl req -x509 -newkey rsa:2048 -nodes -days 30 -subj /CN=localhost -keyout $imap/key.pem -out $imap/cert.pem 2>/dev/null
 echo 'tester:{PLAIN}secret' > $imap/users
-dovecot -c tests/dovecot.conf
+dovecot -c tests/dovecot.conf </dev/null >/dev/null 2>&1
 xvfb-run -a dotnet test tests/PSTConverterWizard.Tests

@@ -25,13 +25,16 @@ namespace PSTConverterWizard
             string strName = source.Substring(source.LastIndexOf('\\') + 1);
             if (strName.LastIndexOf('.') > 0)
                 strName = strName.Substring(0, strName.LastIndexOf('.'));
-            string strSourceLog = txtOutputFolder.Text + "\\LogFiles\\" + strName + ".log";
+            string strSourceLog = null;
             if (mode == 23)
+            {
                 Directory.CreateDirectory(txtOutputFolder.Text + "\\LogFiles");
+                strSourceLog = txtOutputFolder.Text + "\\LogFiles\\" + strName + ".log";
+            }
             void WriteSourceLog(string strLine)
             {
                 WriteLogMessage(strLine);
-                if (mode == 23)
+                if (strSourceLog != null)
                     File.AppendAllText(strSourceLog, strLine + Environment.NewLine);
             }
 
