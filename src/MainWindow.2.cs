@@ -439,7 +439,7 @@ namespace PSTConverterWizard
                                 if (position != -1)
                                 {
                                     displayName = displayName.Substring(position + 1);
-                                    displayName = displayName.Replace(".Replace><", "");
+                                    displayName = displayName.Replace(">", "");
                                 }
                                 s.szLabel = displayName;
                                 s.hItemDB = null;
