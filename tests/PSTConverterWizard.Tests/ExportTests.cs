@@ -43,5 +43,187 @@ namespace PSTConverterWizard.Tests
             Assert.Equal(new[] { "Plain hello", "HTML hello" }, Subjects(target + "\\a.mbox"));
             Assert.Contains(target, Mail.Log());
         }
+
+        [Fact]
+        public void MboxExportReadsBackAsTheSameMessages()
+        {
+            string target = Mail.Folder();
+            Export(AllThree, main => main.textLocation.Text = target, main => main.btnExportMbox.PerformClick(), 2);
+            MimeParser parser = new MimeParser(File.OpenRead(target + "\\a.mbox"), MimeFormat.Mbox);
+            string[] subjects = new string[3];
+            for (int i = 0; i < 3; i++)
+                subjects[i] = parser.ParseMessage().Subject;
+            Assert.True(parser.IsEndOfStream);
+            Assert.Equal(new[] { "Plain hello", "HTML hello", "Picture" }, subjects);
+        }
+
+        [Fact]
+        public void MboxExportQuotesFromLinesAsMboxrd()
+        {
+            string target = Mail.Folder();
+            Export(Mail.Plain, main => main.textLocation.Text = target, main => main.btnExportMbox.PerformClick(), 2);
+            string mbox = File.ReadAllText(target + "\\a.mbox");
+            Assert.StartsWith("From alice@example.com Mon Jan 01 10:00:00 2024\n", mbox);
+            Assert.Contains("\n>>From the mboxrd quoting.\n", mbox);
+        }
+
+        [Fact]
+        public void PdfAndHtmlButtonsWriteTheirFiles()
+        {
+            string target = Mail.Folder();
+            Export(Mail.Plain + Mail.Html, main => main.typeEnterTargetPathFolderBox.Text = target, main => main.btnPDF.PerformClick(), 2);
+            string pdf = File.ReadAllText(target + "\\a.mbox\\a-1.pdf");
+            Assert.StartsWith("%PDF-1.4", pdf);
+            Assert.Contains("(Subject: Plain hello)", pdf);
+            Assert.False(File.Exists(target + "\\a.mbox\\a-1.html"));
+
+            Export(Mail.Plain + Mail.Html, main => main.typeEnterTargetPathFolderBox.Text = target, main => main.btnHTML.PerformClick(), 2);
+            Assert.Contains("<pre>Hello Bob.", File.ReadAllText(target + "\\a.mbox\\a-1.html"));
+            Assert.Contains("Hello <b>Bob</b> in HTML.", File.ReadAllText(target + "\\a.mbox\\a-2.html"));
+        }
+
+        [Fact]
+        public void DocAndRtfButtonsWriteTheirFiles()
+        {
+            string target = Mail.Folder();
+            Export(Mail.Html, main => main.ImportFilePathTxt.Text = target, main => main.btnDOC.PerformClick(), 1);
+            Assert.Contains("Hello <b>Bob</b> in HTML.", File.ReadAllText(target + "\\a.mbox\\a-1.doc"));
+
+            Export(Mail.Html, main => main.ImportFilePathTxt.Text = target, main => main.btnRTF.PerformClick(), 1);
+            string rtf = File.ReadAllText(target + "\\a.mbox\\a-1.rtf");
+            Assert.StartsWith("{\\rtf1", rtf);
+            Assert.Contains("Hello Bob in HTML.", rtf);
+        }
+
+        [Fact]
+        public void MenuItemsWritePdfAndEml()
+        {
+            string target = Mail.Folder();
+            Export(Mail.Plain, main => main.txtDestFile.Text = target, main => main.exportMsgToPDFToolStripMenuItem.PerformClick(), 1);
+            Assert.Contains("(Hello Bob.)", File.ReadAllText(target + "\\a.mbox\\a-1.pdf"));
+
+            Export(Mail.Plain, main => main.txtDestFile.Text = target, main => main.exportNsfToPDFForIndexedItemsToolStripMenuItem.PerformClick(), 1);
+            Assert.Equal(new[] { "Plain hello" }, Subjects(target + "\\a.mbox"));
+        }
+
+        [Fact]
+        public void NsfExportMakesOneDocumentEachMessage()
+        {
+            string target = Mail.Folder();
+            Export(AllThree, main => main.txtSelectedTargetFolder.Text = target, main => main.btnNSF.PerformClick(), 1);
+            string[] documents = File.ReadAllText(target + "\\a.mbox.nsf").Split(new[] { "\n\n" }, StringSplitOptions.RemoveEmptyEntries);
+            Assert.Equal(3, documents.Length);
+            Assert.Contains("\nSubject: HTML hello\n", documents[1]);
+            Assert.All(documents, document => Assert.EndsWith("\nFolder: a.mbox", document));
+            Assert.Contains("Location of NSF file(s): " + target, File.ReadAllText(target + "\\a.mbox\\ConvertStatusLog.txt"));
+        }
+
+        [Fact]
+        public void CompressSavesTheImagesAndLeavesThemUnzippedWithoutTheUnlock()
+        {
+            string input = Mail.Folder() + "\\in";
+            Window window = Export(AllThree, main => main.txtInput.Text = input, main => main.btnCompressFile.PerformClick(), 1);
+            Assert.Equal(Convert.FromBase64String(Mail.Png), File.ReadAllBytes(input + "\\images\\a.mbox\\dot.png"));
+            Assert.True(File.Exists(input + "\\source\\OPIM_source.INFO"));
+            Assert.True(File.Exists(input + "OPIM.TXT"));
+            Assert.False(File.Exists(input + "-images.zip"));
+            Assert.EndsWith("under the folder " + input, window.Boxes[0]);
+        }
+
+        [Fact]
+        public void CompressZipsTheImagesWhenUnlocked()
+        {
+            string input = Mail.Folder() + "\\in";
+            Chilkat.StandIn.UnlockGranted = true;
+            try
+            {
+                Export(AllThree, main => main.txtInput.Text = input, main => main.btnCompressFile.PerformClick(), 1);
+            }
+            finally
+            {
+                Chilkat.StandIn.UnlockGranted = false;
+            }
+            using (ZipArchive zip = ZipFile.OpenRead(input + "-images.zip"))
+            using (MemoryStream png = new MemoryStream())
+            {
+                zip.GetEntry("a.mbox/dot.png").Open().CopyTo(png);
+                Assert.Equal(Convert.FromBase64String(Mail.Png), png.ToArray());
+            }
+            Assert.False(Directory.Exists(input));
+        }
+
+        [Fact]
+        public void BulkConvertMovesTheEmlAndMergesTheLogs()
+        {
+            string output = Mail.Folder();
+            Export(Mail.Plain + Mail.Html, main => { main.txtOutputFolder.Text = output; main.chkAllMboxesToOneFolder.Checked = true; },
+                main => main.btnBulkConvert.PerformClick(), 1);
+            Assert.Equal(new[] { "Plain hello", "HTML hello" }, Subjects(output + "\\ExportedData"));
+            Assert.False(Directory.Exists(output + "\\LogFiles"));
+            Assert.Contains("a.mbox: 2 items", File.ReadAllText(Directory.GetFiles(output, "_RALRABEX_MigrationLogFile_EXP_*.log").Single()));
+        }
+
+        [Fact]
+        public void BulkConvertToTarGzNeedsTheUnlock()
+        {
+            string output = Mail.Folder();
+            Export(Mail.Plain, main => main.txtOutputFolder.Text = output, main => main.btnBulkConvert2.PerformClick(), 1);
+            Assert.Equal(new[] { "Plain hello" }, Subjects(output + "\\a.mbox"));
+            Assert.False(File.Exists(output + ".tar.gz"));
+
+            Chilkat.StandIn.UnlockGranted = true;
+            try
+            {
+                Export(Mail.Plain, main => main.txtOutputFolder.Text = output, main => main.btnBulkConvert2.PerformClick(), 1);
+            }
+            finally
+            {
+                Chilkat.StandIn.UnlockGranted = false;
+            }
+            Assert.False(Directory.Exists(output));
+            using (TarInputStream tar = new TarInputStream(new GZipInputStream(File.OpenRead(output + ".tar.gz")), Encoding.UTF8))
+            {
+                Assert.Equal("a.mbox/a-1.eml", tar.GetNextEntry().Name);
+                Assert.Equal("Plain hello", MimeMessage.Load(tar).Subject);
+            }
+        }
+
+        [Fact]
+        public void AMessageThatFailsIsLoggedAndTheRestExport()
+        {
+            string target = Mail.Folder();
+            Directory.CreateDirectory(target + "\\a.mbox\\a-2.eml");
+            Window window = Export(AllThree, main => main.textLocation.Text = target, main => main.btnMigrate.PerformClick(), 3);
+            Assert.Equal(new[] { "Plain hello", "Picture" }, Subjects(target + "\\a.mbox"));
+            Assert.Contains("a.mbox: item 2 (HTML hello) failed", Mail.Log());
+            Assert.Equal(3, window.Boxes.Count);
+        }
+
+        [Fact]
+        public void APersonalFolderKeepsItsPathWhileOtherSourcesGetAFolderEach()
+        {
+            string source = Mail.Folder(), input = Mail.Folder() + "\\in";
+            Window.Run(window =>
+            {
+                window.LoadFiles(Mail.Write(source, "Personal Folders.mbox", Mail.Picture), Mail.Write(source, "b.mbox", Mail.Picture));
+                window.Main.txtInput.Text = input;
+                window.Main.btnCompressFile.PerformClick();
+                window.WaitForBoxes(1);
+            });
+            Assert.True(File.Exists(input + "\\Personal Folders.mbox\\dot.png"));
+            Assert.True(File.Exists(input + "\\images\\b.mbox\\dot.png"));
+        }
+
+        [Fact]
+        public void OneFolderOptionsPutEveryMailboxTogether()
+        {
+            string input = Mail.Folder() + "\\in", output = Mail.Folder();
+            Export(Mail.Picture, main => { main.txtInput.Text = input; main.chkCreateCommonDir.Checked = true; }, main => main.btnCompressFile.PerformClick(), 1);
+            Assert.True(File.Exists(input + "\\images\\dot.png"));
+
+            Export(Mail.Plain, main => main.txtOutputFolder.Text = output, main => main.btnBulkConvert.PerformClick(), 1);
+            Assert.Equal(new[] { "Plain hello" }, Subjects(output + "\\a.mbox"));
+            Assert.False(Directory.Exists(output + "\\ExportedData"));
+        }
     }
 }
