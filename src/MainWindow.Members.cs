@@ -47,10 +47,10 @@ namespace PSTConverterWizard
             bSingleMailboxPerFolder, bTotalMessages, blnDistributeMessage, blnScanFlagV, chkDirFiles, gbAddSrcPathToDest, isAllMailMigration,
             isDebugLogEnabled, isEmptyMailFolders, isIMAPSrcRoot, isPDF, mbCancelConversion, c58c7262287f9a62dd1f0ff84024738c8, c4285b9aac1c69471062fe0f52454b8bf;
         private bool blnErrorOccurred, bolFailedAppendAdded, isMakeFolder, mbISStoreConverted, ReportProgresses;
-        internal bool redobtn_clk;
+        private bool redobtn_clk;
 
         private int importType, miMapiFormStore, nSaveType, Flag, intLocalPort, intMigrationMethod;
-        internal int intSelectedEmailType;
+        private int intSelectedEmailType;
 
         private string strSourceDirectory = string.Empty, remotePath, cmnSubDestFolder, strFilterProfile, strFolderName, strNSFFile, strPSTMailBoxName,
             strSelectedFileSubFolder, strSubFolder, strToNSFSubDirectory, strConvertStatusFile, strCurrentMboxFileName, strMboxDestinationFile,

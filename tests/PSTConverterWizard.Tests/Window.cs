@@ -20,6 +20,7 @@ namespace PSTConverterWizard.Tests
         internal readonly List<string> Boxes = new List<string>();
         internal MainWindow Main;
         private readonly HashSet<Form> closed = new HashSet<Form>();
+        private string fileNamesToType;
 
         private static Control StartUiThread()
         {
@@ -67,12 +68,22 @@ namespace PSTConverterWizard.Tests
         {
             foreach (Form form in Application.OpenForms.Cast<Form>().Where(form => form != Main && form.Visible && closed.Add(form)).ToList())
             {
-                FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+                if (fileNamesToType != null && form.GetType().FullName == "System.Windows.Forms.CommonDialog+DialogForm")
+                {
+                    // The Files... dialog: type the names into its file name box and press Open.
+                    ((ComboBox)Private(typeof(FileDialog), "fileNameComboBox").GetValue(Main.openFileDialog1)).Text = fileNamesToType;
+                    fileNamesToType = null;
+                    ((Button)Private(typeof(FileDialog), "openSaveButton").GetValue(Main.openFileDialog1)).PerformClick();
+                    continue;
+                }
+                FieldInfo text = Private(form.GetType(), "msgbox_text");
                 lock (Boxes)
                     Boxes.Add(text == null ? form.Text : (string)text.GetValue(form));
                 form.BeginInvoke(new Action(form.Close));
             }
         }
+
+        private static FieldInfo Private(Type type, string name) => type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
 
         // Pumps the window's messages until done holds.
         internal void WaitFor(Func<bool> done, int seconds = 60)
@@ -89,13 +100,12 @@ namespace PSTConverterWizard.Tests
 
         internal void WaitForBoxes(int count, int seconds = 60) => WaitFor(() => Boxes.Count >= count, seconds);
 
-        // Chooses files as the Files... button's dialog would hand them over, then loads them.
+        // Chooses files with the Files... button, typing them into its dialog as a user types them, and loads them.
         internal void LoadFiles(params string[] paths)
         {
-            typeof(FileDialog).GetField("fileNames", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Main.openFileDialog1, paths);
-            Main.redobtn_clk = true;
-            Main.btnLoad.PerformClick();
-            WaitFor(() => Main.srcMboxFiles.Count > 0 || Main.treeViewOutlookData.Nodes.Count > 0);
+            fileNamesToType = string.Join(" ", paths.Select(path => "\"" + path + "\""));
+            Main.btnFiles.PerformClick();
+            Assert.Null(fileNamesToType);
         }
     }
 }
