@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using MimeKit;
@@ -40,13 +42,17 @@ namespace PSTConverterWizard
 
             Aspose.Email.Storage.Mbox.MboxStorageWriter mboxWriter = (Aspose.Email.Storage.Mbox.MboxStorageWriter)ObjStatusMbox;
             bool blOwnWriter = mode == 12 && mboxWriter == null;
-            // The mbox file mirrors the source's relative path, so no folder is made for it.
+            // The mbox file mirrors the source's relative path; the folder that holds it is made when missing.
             if (blOwnWriter)
+            {
+                Directory.CreateDirectory(strOutDir.Substring(0, strOutDir.LastIndexOf('\\')));
                 mboxWriter = new Aspose.Email.Storage.Mbox.MboxrdStorageWriter(strOutDir, false);
+            }
             else if (mode != 10 && mode != 12 && mode != (int)ImportType.UNIX_MAILBOX)
                 Directory.CreateDirectory(strOutDir);
 
             int n = 0;
+            Encoding latin1 = Encoding.GetEncoding(28591);
             using (FileStream stream = File.OpenRead(source))
             {
                 MimeParser parser = new MimeParser(stream, MimeFormat.Mbox);
@@ -56,6 +62,12 @@ namespace PSTConverterWizard
                     string strFile = strOutDir + "\\" + strName + "-" + ++n;
                     try
                     {
+                        // MimeKit keeps the mboxrd quoting, so one '>' comes off each body line of '>'s followed by "From ".
+                        foreach (MimePart part in message.BodyParts.OfType<MimePart>())
+                        {
+                            string strContent = new StreamReader(part.Content.Stream, latin1).ReadToEnd();
+                            part.Content = new MimeContent(new MemoryStream(latin1.GetBytes(Regex.Replace(strContent, "^>(>*From )", "$1", RegexOptions.Multiline))), part.Content.Encoding);
+                        }
                         if (mode == 3 || mode == 4 || mode == 9 || mode == 23)
                             await message.WriteToAsync(strFile + ".eml");
                         else if (mode == 5 || mode == 6 || mode == 7 || mode == 8 || mode == 20)
@@ -89,7 +101,7 @@ namespace PSTConverterWizard
                         else if (mode == 22)
                         {
                             foreach (MimePart part in message.Attachments.OfType<MimePart>().Where(part => part.ContentType.MediaType == "image"))
-                                using (FileStream image = File.Create(strOutDir + "\\" + part.FileName))
+                                using (FileStream image = File.Create(strFile + "-" + part.FileName))
                                     await part.Content.DecodeToAsync(image);
                         }
                         else

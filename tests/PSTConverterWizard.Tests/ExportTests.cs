@@ -58,13 +58,22 @@ namespace PSTConverterWizard.Tests
         }
 
         [Fact]
-        public void MboxExportQuotesFromLinesAsMboxrd()
+        public void MboxExportKeepsTheQuotingOfFromLines()
         {
             string target = Mail.Folder();
             Export(Mail.Plain, main => main.textLocation.Text = target, main => main.btnExportMbox.PerformClick(), 2);
             string mbox = File.ReadAllText(target + "\\a.mbox");
             Assert.StartsWith("From alice@example.com Mon Jan 01 10:00:00 2024\n", mbox);
-            Assert.Contains("\n>>From the mboxrd quoting.\n", mbox);
+            Assert.Contains("\n>From the mboxrd quoting.\n", mbox);
+            Assert.DoesNotContain(">>From", mbox);
+        }
+
+        [Fact]
+        public void MboxExportMakesAMissingOutputFolder()
+        {
+            string target = Mail.Folder() + "\\new";
+            Export(Mail.Plain, main => main.textLocation.Text = target, main => main.btnExportMbox.PerformClick(), 2);
+            Assert.Equal("Plain hello", MimeMessage.Load(target + "\\a.mbox").Subject);
         }
 
         [Fact]
@@ -123,11 +132,19 @@ namespace PSTConverterWizard.Tests
         {
             string input = Mail.Folder() + "\\in";
             Window window = Export(AllThree, main => main.txtInput.Text = input, main => main.btnCompressFile.PerformClick(), 1);
-            Assert.Equal(Convert.FromBase64String(Mail.Png), File.ReadAllBytes(input + "\\images\\a.mbox\\dot.png"));
+            Assert.Equal(Convert.FromBase64String(Mail.Png), File.ReadAllBytes(input + "\\images\\a.mbox\\a-3-dot.png"));
             Assert.True(File.Exists(input + "\\source\\OPIM_source.INFO"));
             Assert.True(File.Exists(input + "OPIM.TXT"));
             Assert.False(File.Exists(input + "-images.zip"));
             Assert.EndsWith("under the folder " + input, window.Boxes[0]);
+        }
+
+        [Fact]
+        public void ImagesOfTheSameNameAreKeptForEachMessage()
+        {
+            string input = Mail.Folder() + "\\in";
+            Export(Mail.Picture + Mail.Picture, main => main.txtInput.Text = input, main => main.btnCompressFile.PerformClick(), 1);
+            Assert.Equal(new[] { "a-1-dot.png", "a-2-dot.png" }, Directory.GetFiles(input + "\\images\\a.mbox").Select(Path.GetFileName).OrderBy(name => name));
         }
 
         [Fact]
@@ -146,7 +163,7 @@ namespace PSTConverterWizard.Tests
             using (ZipArchive zip = ZipFile.OpenRead(input + "-images.zip"))
             using (MemoryStream png = new MemoryStream())
             {
-                zip.GetEntry("a.mbox/dot.png").Open().CopyTo(png);
+                zip.GetEntry("a.mbox/a-3-dot.png").Open().CopyTo(png);
                 Assert.Equal(Convert.FromBase64String(Mail.Png), png.ToArray());
             }
             Assert.False(Directory.Exists(input));
@@ -210,8 +227,8 @@ namespace PSTConverterWizard.Tests
                 window.Main.btnCompressFile.PerformClick();
                 window.WaitForBoxes(1);
             });
-            Assert.True(File.Exists(input + "\\Personal Folders.mbox\\dot.png"));
-            Assert.True(File.Exists(input + "\\images\\b.mbox\\dot.png"));
+            Assert.True(File.Exists(input + "\\Personal Folders.mbox\\Personal Folders-1-dot.png"));
+            Assert.True(File.Exists(input + "\\images\\b.mbox\\b-1-dot.png"));
         }
 
         [Fact]
@@ -219,7 +236,7 @@ namespace PSTConverterWizard.Tests
         {
             string input = Mail.Folder() + "\\in", output = Mail.Folder();
             Export(Mail.Picture, main => { main.txtInput.Text = input; main.chkCreateCommonDir.Checked = true; }, main => main.btnCompressFile.PerformClick(), 1);
-            Assert.True(File.Exists(input + "\\images\\dot.png"));
+            Assert.True(File.Exists(input + "\\images\\a-1-dot.png"));
 
             Export(Mail.Plain, main => main.txtOutputFolder.Text = output, main => main.btnBulkConvert.PerformClick(), 1);
             Assert.Equal(new[] { "Plain hello" }, Subjects(output + "\\a.mbox"));
