@@ -9,6 +9,7 @@ namespace PSTConverterWizard
     {
         private async void btnBulkConvert_Click(object sender, EventArgs e)
         {
+            blnErrorOccurred = false;
             try
             {
                 for (int i = 0; i < srcMboxFiles.Count; i++)
@@ -180,6 +181,7 @@ namespace PSTConverterWizard
 
         private async void btnBulkConvert2_Click(object sender, EventArgs e)
         {
+            blnErrorOccurred = false;
             try
             {
                 for (int i = 0; i < srcMboxFiles.Count; i++)

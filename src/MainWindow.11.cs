@@ -139,6 +139,7 @@ namespace PSTConverterWizard
         /// </summary>
         private async void ExportMboxFiles()
 		{
+			blnErrorOccurred = false;
 			try
 			{
 				for (int i = 0; i < srcMboxFiles.Count; i++)

@@ -15,6 +15,7 @@ namespace PSTConverterWizard
         /// </summary>
         private async void btnRunExportToNSF_Click(object sender, EventArgs e)
         {
+            blnErrorOccurred = false;
             try
             {
                 string origLblCnvtMsg = string.Empty;

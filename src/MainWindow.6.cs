@@ -18,6 +18,7 @@ namespace PSTConverterWizard
         /// </summary>
         private async void btnPDF_Click(object sender, EventArgs e)
         {
+            blnErrorOccurred = false;
             try
             {
                 try
@@ -154,6 +155,7 @@ namespace PSTConverterWizard
         /// </summary>
         private async void btnPDF_Click1(object sender, EventArgs e)
         {
+            blnErrorOccurred = false;
             try
             {
                 for (int i = 0; i < srcMboxFiles.Count; ++i)

@@ -16,6 +16,7 @@ namespace PSTConverterWizard
         /// </summary>
         private async void FinishBtn_clk()
         {
+            blnErrorOccurred = false;
             try
             {
                 // Any failure to create or configure the converter is swallowed here. The next
@@ -191,6 +192,7 @@ namespace PSTConverterWizard
         /// </summary>
         private async void performEventHandler()
         {
+            blnErrorOccurred = false;
             try
             {
                 try

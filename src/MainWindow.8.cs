@@ -9,6 +9,7 @@ namespace PSTConverterWizard
     {
         private async void exportMsgToPDFToolStripMenuItem_Click(object sender, EventArgs e)
         {
+            blnErrorOccurred = false;
             try
             {
                 try
@@ -158,6 +159,7 @@ namespace PSTConverterWizard
         /// </summary>
         private async void exportNsfToPDFForIndexedItemsToolStripMenuItem_Click(object sender, EventArgs e)
         {
+            blnErrorOccurred = false;
             try
             {
                 for (int j1 = 0; j1 < srcMboxFiles.Count; j1++)

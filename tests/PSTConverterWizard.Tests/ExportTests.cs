@@ -92,6 +92,27 @@ namespace PSTConverterWizard.Tests
         }
 
         [Fact]
+        public void AFailureIsReportedOnlyForItsOwnRun()
+        {
+            string failing = Mail.Folder(), target = Mail.Folder();
+            Directory.CreateDirectory(failing + "\\a.mbox\\a-1.html");
+            Window.Run(window =>
+            {
+                window.LoadFiles(Mail.Write(Mail.Folder(), "a.mbox", Mail.Html));
+                window.Main.ImportFilePathTxt.Text = failing;
+                window.Main.btnDOC.PerformClick();
+                window.WaitForBoxes(2);
+                window.Main.ImportFilePathTxt.Text = target;
+                window.Main.btnDOC.PerformClick();
+                window.WaitForBoxes(3);
+                DateTime end = DateTime.Now.AddSeconds(1);
+                window.WaitFor(() => DateTime.Now > end);
+                Assert.Equal(1, window.Boxes.Count(box => box == "Please check the converted files in the output folder."));
+                Assert.Equal(3, window.Boxes.Count);
+            });
+        }
+
+        [Fact]
         public void DocAndRtfButtonsWriteTheirFiles()
         {
             string target = Mail.Folder();
