@@ -8,12 +8,19 @@ namespace PSTConverterWizard
 	{
         /// <summary>
         /// onClick for Migrate button. Exports every source file to the target location,
-        /// writes the scan log, reports the result and opens the exported data.
+        /// writes the scan log, reports the result and opens the exported data. While an IMAP
+        /// migration runs, the button reads "Stop Migration" and asks that migration to stop.
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
         private async void btnMigrate_Click(object sender, EventArgs e)
 		{
+			if (btnMigrate.Text == Strings.strKillMigration)
+			{
+				isAllMailMigration = true;
+				return;
+			}
+			blnErrorOccurred = false;
 			try
 			{
 				// Files are processed in list order, and srchItemDB[i] is read alongside

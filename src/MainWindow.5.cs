@@ -45,12 +45,14 @@ namespace PSTConverterWizard
 
 								if (success != true) {
 									MessageBox.Show("Couldn't unlock Chilkist component !", MAIN_APP_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Error);
+									ResoreAfterMigration();
 									return;
 								}
 							}
 							catch
 							{
 								MessageBox.Show("Couldn't unlock Chilkist component !", MAIN_APP_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Error);
+								ResoreAfterMigration();
 								return;
 							}
 							
@@ -77,7 +79,7 @@ namespace PSTConverterWizard
 										imapFolderName = srcMboxFiles[i].ToString().Substring(indPos + 1);
 									}
 									string strDestFolder;
-									strDestFolder = txtIMAPFoldername.Text.ToString();
+									strDestFolder = (bolFailedAppendAdded ? Strings.strIMAPFolderPrefix : "") + txtIMAPFoldername.Text.ToString();
 									try
 									{
 										if (!isIMAPSrcRoot)
@@ -194,7 +196,7 @@ namespace PSTConverterWizard
 							string strDestFolder = string.Empty;
 							string imapFolderName = string.Empty;
 
-							strDestFolder = txtIMAPFoldername.Text.ToString();
+							strDestFolder = (bolFailedAppendAdded ? Strings.strIMAPFolderPrefix : "") + txtIMAPFoldername.Text.ToString();
 							Aspose.Email.Clients.Imap.ImapClient imapClient = null;
 							MailBee.ImapMail.Imap mailBeeClient = new MailBee.ImapMail.Imap();
 

@@ -44,9 +44,9 @@ namespace PSTConverterWizard
 
         // Stop requests and options that nothing in this window sets: the jobs read them as false.
         private bool bCancelling, bCompress, bEnableChkBox, bFullHierarchy, bISLiveMode, bISMboxMode, bIsHookExists, bItemChecked,
-            bSingleMailboxPerFolder, bTotalMessages, blnDistributeMessage, blnScanFlagV, chkDirFiles, gbAddSrcPathToDest, isAllMailMigration,
+            bSingleMailboxPerFolder, bTotalMessages, blnDistributeMessage, blnScanFlagV, chkDirFiles, gbAddSrcPathToDest,
             isDebugLogEnabled, isEmptyMailFolders, isIMAPSrcRoot, isPDF, mbCancelConversion, c58c7262287f9a62dd1f0ff84024738c8, c4285b9aac1c69471062fe0f52454b8bf;
-        private bool blnErrorOccurred, bolFailedAppendAdded, isMakeFolder, mbISStoreConverted, ReportProgresses;
+        private bool blnErrorOccurred, bolFailedAppendAdded, isAllMailMigration, isMakeFolder, mbISStoreConverted, ReportProgresses;
         private bool redobtn_clk;
 
         private int importType, miMapiFormStore, nSaveType, Flag, intLocalPort, intMigrationMethod;

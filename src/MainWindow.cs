@@ -362,6 +362,8 @@ namespace PSTConverterWizard
         /// </summary>
         public void GmailOption()
         {
+            // Each check records anew whether it had to make the folder under the prefix.
+            bolFailedAppendAdded = false;
             if (VerifyDestinationImapAccount())
             {
                 intMigrationMethod = 1;
@@ -736,6 +738,8 @@ namespace PSTConverterWizard
                 if (!pnlOuter.InvokeRequired)
                 {
                     btnMigrate.Enabled = true;
+                    // Each migration starts unstopped and with no failed items.
+                    isAllMailMigration = blnErrorOccurred = false;
 
                     oThreadMigration = new Thread(new ThreadStart(bgWorkerDoWork));
 

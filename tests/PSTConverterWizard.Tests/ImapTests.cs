@@ -29,10 +29,11 @@ namespace PSTConverterWizard.Tests
             }
         }
 
-        // Loads a.mbox with two messages and fills the IMAP part for the other-server provider.
-        private static void Fill(Window window, string folder, string port = "143")
+        // Loads a.mbox (and b.mbox when asked) with two messages each and fills the IMAP part for the other-server provider.
+        private static void Fill(Window window, string folder, string port = "143", int mailboxes = 1)
         {
-            window.LoadFiles(Mail.Write(Mail.Folder(), "a.mbox", Mail.Plain + Mail.Html));
+            string source = Mail.Folder();
+            window.LoadFiles(new[] { "a.mbox", "b.mbox" }.Take(mailboxes).Select(name => Mail.Write(source, name, Mail.Plain + Mail.Html)).ToArray());
             MainWindow main = window.Main;
             main.cmbEmailType.SelectedIndex = 5;
             main.txtIMAPServer.Text = "127.0.0.1";
@@ -93,8 +94,10 @@ namespace PSTConverterWizard.Tests
                 Fill(window, folder);
                 window.Main.cIsIMAPMigrate.Checked = true;
                 window.Main.btnVerifyEmail.PerformClick();
-                window.WaitForBoxes(1);
+                WaitForMigration(window, 1);
                 Assert.Equal("Couldn't unlock Chilkist component !", window.Boxes[0]);
+                Assert.True(window.Main.txtLogin.Enabled && window.Main.txtIMAPPort.Enabled);
+                Assert.Equal("Migrate", window.Main.btnMigrate.Text);
             });
             using (ImapClient client = Server())
                 Assert.DoesNotContain(client.GetFolders(client.PersonalNamespaces[0]), f => f.FullName == folder + "/a.mbox");
@@ -155,8 +158,31 @@ namespace PSTConverterWizard.Tests
                 window.Main.btnVerifyEmail.PerformClick();
                 WaitForMigration(window, 1);
             });
-            using (ImapClient client = Server())
-                Assert.Contains(client.GetFolders(client.PersonalNamespaces[0]), f => f.FullName == "INBOX." + folder);
+            Assert.Equal(2, Count("INBOX." + folder + "/a.mbox"));
+        }
+
+        [Fact]
+        public void StopMigrationEndsTheRunAndTheNextOneRunsWhole()
+        {
+            string folder = NewFolder();
+            Window.Run(window =>
+            {
+                Fill(window, folder, mailboxes: 2);
+                window.Main.textLocation.Text = Mail.Folder(); // where the click would export if it did not stop
+                window.Main.btnVerifyEmail.PerformClick();
+                Assert.Equal(Strings.strKillMigration, window.Main.btnMigrate.Text);
+                window.Main.btnMigrate.PerformClick();
+                WaitForMigration(window, 1);
+                Assert.StartsWith("Migration was stopped by the user.", window.Boxes[0]);
+                Assert.EndsWith("Migration was stopped by the user." + Environment.NewLine, Mail.Log());
+                using (ImapClient client = Server())
+                    Assert.DoesNotContain(client.GetFolders(client.PersonalNamespaces[0]), f => f.FullName == folder + "/b.mbox");
+
+                window.Main.btnVerifyEmail.PerformClick();
+                WaitForMigration(window, 2);
+                Assert.StartsWith("Migration completed.", window.Boxes[1]);
+            });
+            Assert.Equal(2, Count(folder + "/b.mbox"));
         }
 
         [Fact]
