@@ -29,11 +29,12 @@ namespace PSTConverterWizard
                     miMapiFormStore = 1;
                     List<string> lstReftables = new List<string>();
                     lstReftables.Add("Reference.edb");
+                    bool blOpened = false;
                     try
                     {
                         bool miMapiMode = false;
                         await ConnectionProvider.OpenDatabaseAsync(line, miMapiMode);
-
+                        blOpened = true;
                     }
                     catch (EsentDatabaseDirtyShutdownException)
                     {
@@ -45,9 +46,9 @@ namespace PSTConverterWizard
                         DialogResult result1 = MessageBox.Show("Error while opening information store data." + exception2.Message);
                     }
 
-                    // This block also runs after an open failure was reported above, since only a
-                    // null ConnectionProvider skips it.
-                    if (ConnectionProvider != null)
+                    // An open failure was reported above and skips this block; the message
+                    // stores below are still read.
+                    if (ConnectionProvider != null && blOpened)
                     {
                         mbISStoreConverted = true;
                         miMapiFormStore = 1;
@@ -58,7 +59,7 @@ namespace PSTConverterWizard
                             char CC = '\0';
                             // Labels can carry embedded null characters, which are stripped before
                             // comparing against "Common View".
-                            QWE = QWE.Replace(CC.ToString(), "");
+                            QWE = QWE?.Replace(CC.ToString(), "");
 
                             // Only top-level containers (parent ID -2) become mailbox nodes; the
                             // "Common View" container is left out.
@@ -122,9 +123,9 @@ namespace PSTConverterWizard
 
                                 TreeNode tnStore = newNode;
 
-                                // The task is not awaited, so each folder starts loading and this
-                                // loop moves on without waiting for it or seeing its errors.
-                                Task<int> loadMsgstoretask = LoadMsgStore(szStoreName, tnStore);
+                                // Each folder is loaded before the loop moves on, and its errors
+                                // reach the catch below.
+                                int loadMsgstoretask = await LoadMsgStore(szStoreName, tnStore);
                                 tnStore = null;
                             }
                             szMsgFile = null;

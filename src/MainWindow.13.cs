@@ -343,7 +343,7 @@ namespace PSTConverterWizard
                                                 // NUL characters ('\0') are removed from the label
                                                 // before it is compared with the file name.
                                                 char szPathDelimitor = '\0';
-                                                szLabel = szLabel.Replace(szPathDelimitor.ToString(), "");
+                                                szLabel = szLabel?.Replace(szPathDelimitor.ToString(), "");
                                                 // Only top-level containers, those with
                                                 // iParentContainerID of -2, are added under the
                                                 // source folder node. A container whose label
@@ -392,6 +392,7 @@ namespace PSTConverterWizard
             catch (System.Exception ex)
             {
                 System.Exception loadException = ex;
+                System.Windows.Forms.MessageBox.Show("error: " + loadException.Message);
             }
         }
     }

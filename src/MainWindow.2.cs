@@ -112,8 +112,11 @@ namespace PSTConverterWizard
                         {
                             // The search covers the whole subtree only to decide whether the
                             // folder is shown at all; a folder with no .pst, .ost or .ldb anywhere
-                            // below it is left out of the tree.
-                            string[] files = Directory.GetFiles(strRowCategory, "*", SearchOption.AllDirectories);
+                            // below it is left out of the tree, and so is one with a subfolder that
+                            // cannot be read, while the walk goes on with its siblings.
+                            string[] files;
+                            try { files = Directory.GetFiles(strRowCategory, "*", SearchOption.AllDirectories); }
+                            catch (UnauthorizedAccessException) { continue; }
                             if (files.Length > 0)
                             {
                                 string szFilename = string.Empty;
