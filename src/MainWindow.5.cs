@@ -188,7 +188,11 @@ namespace PSTConverterWizard
 									imapFolderName = null;
 									strDestFolder = null;
 								}
+								else
+									throw new IOException("Could not log in to " + strDestIMAPAddress + " as " + strDestEmailAddress);
 							}
+							else
+								throw new IOException("Could not connect to " + strDestIMAPAddress);
 							imap = null;
 						}
 						else
@@ -263,7 +267,13 @@ namespace PSTConverterWizard
 										strFilePath1 = null;
 									}
 								}
-								catch { }
+								catch
+								{
+									// A failed connect, login or folder step ends the run through the
+									// catch below, as every other failure for a file does.
+									imapClient.Dispose();
+									throw;
+								}
 								ceMailClient = imapClient;
 							}
 							else
@@ -271,9 +281,6 @@ namespace PSTConverterWizard
 								try
 								{
 									mailBeeClient = new MailBee.ImapMail.Imap();
-									// If connect or login fails, nothing signals it.
-									// ReadFolderStructure still runs below with the unconnected
-									// client.
 									if (mailBeeClient.Connect(strDestIMAPAddress, intLocalPort))
 									{
 										if (mailBeeClient.Login(strDestEmailAddress, strDestEmailPassword))
@@ -331,9 +338,18 @@ namespace PSTConverterWizard
 											}
 											catch { }
 										}
+										else
+											throw new IOException("Could not log in to " + strDestIMAPAddress + " as " + strDestEmailAddress);
 									}
+									else
+										throw new IOException("Could not connect to " + strDestIMAPAddress);
 								}
-								catch { }
+								catch
+								{
+									// A failed connect, login or folder step ends the run through the
+									// catch below, as every other failure for a file does.
+									throw;
+								}
 							}
 
 							cmnSubDestFolder = srcMboxFiles[i].ToString();

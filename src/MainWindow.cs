@@ -168,6 +168,8 @@ namespace PSTConverterWizard
 
                         oImap.Disconnect();
                     }
+                    else
+                        bolError = true;
                 }
                 catch (Exception)
                 {
@@ -244,6 +246,8 @@ namespace PSTConverterWizard
 
                             oImap.Disconnect();
                         }
+                        else
+                            bolError = true;
                     }
                     catch (Exception)
                     {
@@ -310,6 +314,8 @@ namespace PSTConverterWizard
 
                             oImap.Disconnect();
                         }
+                        else
+                            bolError = true;
                     }
                     catch (Exception)
                     {

@@ -52,6 +52,16 @@ namespace PSTConverterWizard.Tests
 
         private static string NewFolder() => "M" + Guid.NewGuid().ToString("N").Substring(0, 8);
 
+        // Sets what the verify step sets (method 0 is Aspose, 1 MailBee; Chilkat when cIsIMAPMigrate is checked) and
+        // starts the migration as it does.
+        private static void StartMigration(Window window, int method, int port, string password)
+        {
+            foreach (var field in new (string, object)[] { ("intMigrationMethod", method), ("strDestIMAPAddress", "127.0.0.1"), ("intLocalPort", port),
+                ("strDestEmailAddress", "tester"), ("strDestEmailPassword", password) })
+                typeof(MainWindow).GetField(field.Item1, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(window.Main, field.Item2);
+            typeof(MainWindow).GetMethod("OnLoadDestinationEmailCredentialsOnly", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(window.Main, null);
+        }
+
         [Fact]
         public void VerifyCreatesTheFolderAndMigratesTheMailboxes()
         {
@@ -76,13 +86,35 @@ namespace PSTConverterWizard.Tests
             Window.Run(window =>
             {
                 Fill(window, folder);
-                foreach (var field in new (string, object)[] { ("intMigrationMethod", 0), ("strDestIMAPAddress", "127.0.0.1"), ("intLocalPort", 143),
-                    ("strDestEmailAddress", "tester"), ("strDestEmailPassword", "secret") })
-                    typeof(MainWindow).GetField(field.Item1, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(window.Main, field.Item2);
-                typeof(MainWindow).GetMethod("OnLoadDestinationEmailCredentialsOnly", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(window.Main, null);
+                StartMigration(window, 0, 143, "secret");
                 WaitForMigration(window, 1);
             });
             Assert.Equal(2, Count(folder + "/a.mbox"));
+        }
+
+        // A login that the server refuses once the migration runs (the password changed after the check) ends it with
+        // that error, whichever client runs it, instead of a completed migration.
+        [Fact]
+        public void ARefusedLoginEndsTheMigrationWithItsError()
+        {
+            Chilkat.StandIn.UnlockGranted = true;
+            try
+            {
+                foreach ((bool chilkat, int method) in new[] { (true, 1), (false, 1), (false, 0) })
+                    Window.Run(window =>
+                    {
+                        Fill(window, NewFolder());
+                        window.Main.cIsIMAPMigrate.Checked = chilkat;
+                        StartMigration(window, method, chilkat ? 993 : 143, "wrong");
+                        WaitForMigration(window, 1);
+                        Assert.DoesNotContain("Migration", window.Boxes[0]);
+                        Assert.Equal("Migrate", window.Main.btnMigrate.Text);
+                    });
+            }
+            finally
+            {
+                Chilkat.StandIn.UnlockGranted = false;
+            }
         }
 
         [Fact]
