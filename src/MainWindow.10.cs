@@ -79,12 +79,16 @@ namespace PSTConverterWizard
                             }
                         }
                         // srchItemDB is indexed in step with srcMboxFiles, so both lists must hold
-                        // the same number of entries in the same order. If an index is out of
-                        // range, the exception is swallowed per mailbox.
+                        // the same number of entries in the same order. A mailbox that fails, an
+                        // index out of range among them, is logged and the batch goes on.
                         await ReadFolderStructure(23, null, sTargetFolder, srcMboxFiles[i].ToString(), "", null,
                         null, null, null, strSelectedFileSubFolder, srchItemDB[i]);
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        WriteLogMessage(srcMboxFiles[i] + " failed: " + ex.Message);
+                        blnErrorOccurred = true;
+                    }
                 }
                 // Move FilesList to Exported Data
                 try
@@ -101,20 +105,25 @@ namespace PSTConverterWizard
                 catch (Exception MExx04)
                 {
                 }
+                // The per-mailbox logs are deleted only once they are merged.
+                bool bLogsMerged = false;
                 try
                 {
                     // Merge All Log Files into One Log File
                     DateTime dtNowIs = DateTime.Now;
-                    string sDateTimeIs = dtNowIs.ToString("dd.MM.yyyy-HH:mm");
+                    // No colon in the time: Windows file names cannot hold one.
+                    string sDateTimeIs = dtNowIs.ToString("dd.MM.yyyy-HH.mm");
                     string sLogFileName = "_RALRABEX_" + @"MigrationLogFile_EXP_" + sDateTimeIs + @".log";
                     string sCombinedFilePath = txtOutputFolder.Text.ToString() + @"\" + sLogFileName;
                     MergeLogFiles(txtOutputFolder.Text.ToString(), sCombinedFilePath);
+                    bLogsMerged = true;
                     sDateTimeIs = null;
                     sLogFileName = null;
                     sCombinedFilePath = null;
                 }
                 catch (Exception MExx04)
                 {
+                    WriteLogMessage("Merging the log files failed: " + MExx04.Message);
                 }
                 // Must run after MergeLogFiles. Deleting "LogFiles" first would leave nothing to
                 // merge.
@@ -123,7 +132,7 @@ namespace PSTConverterWizard
                     // Delete all Log files
                     string sFilesToDelete = txtOutputFolder.Text.ToString() + @"\" + "LogFiles";
                     SetFileOperationState(-2);
-                    Directory.Delete(sFilesToDelete, true);
+                    if (bLogsMerged) Directory.Delete(sFilesToDelete, true);
                     sFilesToDelete = null;
                 }
                 catch (Exception Exx001)
@@ -220,7 +229,11 @@ namespace PSTConverterWizard
                         await ReadFolderStructure(9, null, sTargetFolder, srcMboxFiles[i].ToString(), "", null,
                         null, null, null, strSelectedFileSubFolder, srchItemDB[i]);
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        WriteLogMessage(srcMboxFiles[i] + " failed: " + ex.Message);
+                        blnErrorOccurred = true;
+                    }
                 }
                 try
                 {

@@ -82,12 +82,13 @@ namespace PSTConverterWizard
 
 						// Each file is awaited before the next starts, so exports run one at a
 						// time while the UI stays responsive. Any exception from this file is
-						// swallowed by the empty catch below, and the loop moves on to the next
-						// file.
+						// logged by the catch below, and the loop moves on to the next file.
 						await ReadFolderStructure(3, null, strTargetDirectoryPath, srcMboxFiles[i].ToString(), "", null, null, null, null, strPSTMailBoxName, srchItemDB[i]);
 					}
-					catch
+					catch (Exception ex)
 					{
+						WriteLogMessage(srcMboxFiles[i] + " failed: " + ex.Message);
+						blnErrorOccurred = true;
 					}
 				}
 
@@ -194,41 +195,40 @@ namespace PSTConverterWizard
 							{
 								strMBoxFileName = srcMboxFiles[i].ToString().Substring(last3 + 1);
 								strTargetDirectoryPath = textLocation.Text + StringStore.Get(3417) + strMBoxFileName + StringStore.Get(5969);
-                                // If the folder for this file already exists, the writer is not
-                                // replaced, and the file's items go to whichever writer is still
-                                // open.
-                                if (!Directory.Exists(strTargetDirectoryPath))
+                                // Every file gets its own writer, also when its folder or MBOX
+                                // file is there from an earlier export, which it then replaces.
+                                DirectoryInfo di = System.IO.Directory.CreateDirectory(strTargetDirectoryPath);
+
+                                //Destination MBOX file name
+                                strMboxDestinationFile = textLocation.Text + StringStore.Get(3417) + strMBoxFileName;
+
+                                // Only one writer is kept open at a time. The previous one
+                                // is disposed before a new one is created, so each file
+                                // gets its own output.
+                                if (ObjStatusMbox != null)
                                 {
-                                    DirectoryInfo di = System.IO.Directory.CreateDirectory(strTargetDirectoryPath);
-
-                                    //Destination MBOX file name
-                                    strMboxDestinationFile = textLocation.Text + StringStore.Get(3417) + strMBoxFileName;
-
-                                    // An existing destination file is never overwritten. In that
-                                    // case the writer from the previous file stays in place.
-                                    if (!File.Exists(strMboxDestinationFile))
-                                    {
-                                        // Only one writer is kept open at a time. The previous one
-                                        // is disposed before a new one is created, so each file
-                                        // gets its own output.
-                                        if (ObjStatusMbox != null)
-                                        {
-                                            ((Aspose.Email.Storage.Mbox.MboxStorageWriter)ObjStatusMbox).Dispose();
-                                            ObjStatusMbox = null;
-                                        }
-                                        ObjStatusMbox = new Aspose.Email.Storage.Mbox.MboxrdStorageWriter(strMboxDestinationFile, false);
-                                    }
-                                    di = null;
+                                    ((Aspose.Email.Storage.Mbox.MboxStorageWriter)ObjStatusMbox).Dispose();
+                                    ObjStatusMbox = null;
                                 }
+                                ObjStatusMbox = new Aspose.Email.Storage.Mbox.MboxrdStorageWriter(strMboxDestinationFile, false);
+                                di = null;
                             }
 						}
 
 						// Mode 12 is passed here, where the Migrate button passes 3.
 						await ReadFolderStructure(12, null, strTargetDirectoryPath, srcMboxFiles[i].ToString(), "", null, null, null, null, strPSTMailBoxName, srchItemDB[i]);
 					}
-					catch
+					catch (Exception ex)
 					{
+						WriteLogMessage(srcMboxFiles[i] + " failed: " + ex.Message);
+						blnErrorOccurred = true;
 					}
+				}
+				// The last file's writer is closed, so its mailbox is complete on disk.
+				if (ObjStatusMbox != null)
+				{
+					((Aspose.Email.Storage.Mbox.MboxStorageWriter)ObjStatusMbox).Dispose();
+					ObjStatusMbox = null;
 				}
 
 				string strMessage;

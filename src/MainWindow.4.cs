@@ -36,12 +36,12 @@ namespace PSTConverterWizard
                     dv = sNotesVersion.Substring(0, 3);
                     if (dv.Length > 0)
                     {
-                        // Dropping dots and zeros turns "9.0" into "9" and "8.5" into "85", so
-                        // line 92 builds "FENSALIXMailTemplate90.ntf" or
-                        // "FENSALIXMailTemplate850.ntf". A version with a zero in its leading
-                        // digits loses that zero too.
+                        // Dropping a ".0" and then the dots turns "9.0" into "9", "8.5" into "85"
+                        // and "10." into "10", so the template name below is
+                        // "FENSALIXMailTemplate90.ntf", "FENSALIXMailTemplate850.ntf" or
+                        // "FENSALIXMailTemplate100.ntf".
+                        dv = dv.Replace(".0", "");
                         dv = dv.Replace(".", "");
-                        dv = dv.Replace("0", "");
                     }
                     sNotesVersion = null;
                 }
@@ -126,11 +126,12 @@ namespace PSTConverterWizard
                                     sDBNewPath = null;
                                     sDBTemplate = null;
                                 }
-                                catch (Exception)
+                                catch (Exception ex)
                                 {
-                                    // A failure here skips only this file; in the other branch the
-                                    // same failure reaches the dialog at line 132 and ends the
-                                    // loop.
+                                    // A failure here skips only this file, and is logged and
+                                    // reported after the summary.
+                                    WriteLogMessage(srcMboxFiles[iIterator] + " failed: " + ex.Message);
+                                    blnErrorOccurred = true;
                                     continue;
                                 }
                             }
@@ -157,13 +158,15 @@ namespace PSTConverterWizard
 
                             sDBTemplate = null;
                         }
-                        catch
+                        catch (Exception ex)
                         {
                             string strExportError = "Something went wrong while exporting last mail item. Please try again with different file.";
                             DialogResult drexperr = TopMostMessageBox.Show(strExportError, StrBoxHeaderText, MessageBoxButtons.OK);
-                            // After one failed file the loop ends and later files are not
-                            // processed, yet the success summary below is still shown.
-                            break;
+                            // The failed file is logged and reported after the summary, and the
+                            // loop goes on with the later files.
+                            WriteLogMessage(srcMboxFiles[iIterator] + " failed: " + ex.Message);
+                            blnErrorOccurred = true;
+                            continue;
                         }
 
                         strSrcFileName = null;
@@ -194,6 +197,8 @@ namespace PSTConverterWizard
                     WriteConvertStatus(strStatusLine);
                     if (bTotalMessages == true)
                         WriteConvertStatus("");
+                    else if (blnErrorOccurred == true)
+                        WriteConvertStatus("Some items could not be exported. Please check the log file for details.");
                     else
                         WriteConvertStatus("Messages were exported successfully.");
 
@@ -217,9 +222,8 @@ namespace PSTConverterWizard
 
                 string strNSFPath = string.Concat(strExportRootPath, "\\EMLsExported");
 
-                // File.Exists is checked on a path that ends in a folder name; explorer opens it
-                // only if a file exists by that name.
-                if (File.Exists(strNSFPath))
+                // The exported folder is opened in explorer only if it exists.
+                if (Directory.Exists(strNSFPath))
                 {
                     Process.Start("explorer.exe", strNSFPath);
                 }

@@ -84,11 +84,15 @@ namespace PSTConverterWizard
                                 DirectoryInfo dirNew = Directory.CreateDirectory(strEnterTargetFolderNew);
                             }
                         }
-                        // Any exception from one item is swallowed so the remaining items still
+                        // Any exception from one item is logged so the remaining items still
                         // run.
                         await ReadFolderStructure(5, null, strEnterTargetFolderNew, srcMboxFiles[i].ToString(), "", null, null, null, null, strFilterProfile, srchItemDB[i]);
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        WriteLogMessage(srcMboxFiles[i] + " failed: " + ex.Message);
+                        blnErrorOccurred = true;
+                    }
                 }
                 string strConvertModeDesc;
                 // The summary message says whether the run stopped early or completed, followed by
@@ -210,7 +214,11 @@ namespace PSTConverterWizard
                         // The item index also selects the matching srchItemDB entry.
                         await ReadFolderStructure(6, null, strEnterTargetFolderNew, srcMboxFiles[i].ToString(), "", null, null, null, null, strFilterProfile, srchItemDB[i]);
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        WriteLogMessage(srcMboxFiles[i] + " failed: " + ex.Message);
+                        blnErrorOccurred = true;
+                    }
                 }
                 string strConvertModeDesc;
                 if (blnScanFlagV)

@@ -109,12 +109,16 @@ namespace PSTConverterWizard
                         }
                         // srchItemDB is indexed in step with srcMboxFiles, so both lists must hold
                         // the same files in the same order. Any exception from this file is
-                        // swallowed by the catch below, and the loop moves on to the next mailbox.
+                        // logged by the catch below, and the loop moves on to the next mailbox.
                         await ReadFolderStructure(8, null, strTmpDir, srcMboxFiles[i].ToString(), "", null, null, null, null, strFolderName, srchItemDB[i]);
                         strName = null;
                         strTmpDir = null;
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        WriteLogMessage(srcMboxFiles[i] + " failed: " + ex.Message);
+                        blnErrorOccurred = true;
+                    }
                 }
                 try
                 {
@@ -261,7 +265,11 @@ namespace PSTConverterWizard
                         strName = null;
                         strTmpDir = null;
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        WriteLogMessage(srcMboxFiles[i] + " failed: " + ex.Message);
+                        blnErrorOccurred = true;
+                    }
                 }
                 try
                 {

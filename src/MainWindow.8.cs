@@ -36,7 +36,7 @@ namespace PSTConverterWizard
                 // order and at least as many entries there as in srcMboxFiles.
                 for (int j1 = 0; j1 < srcMboxFiles.Count; j1++)
                 {
-                    // Any failure on one file is swallowed so the remaining files are still
+                    // Any failure on one file is logged so the remaining files are still
                     // processed.
                     try
                     {
@@ -93,7 +93,11 @@ namespace PSTConverterWizard
                         // indexed-items handler uses mode 4 for the same walk.
                         await ReadFolderStructure(20, null, srcMboxFile, srcMboxFiles[j1].ToString(), string.Empty, null, null, null, null, strNSFFile, srchItemDB[j1]);
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        WriteLogMessage(srcMboxFiles[j1] + " failed: " + ex.Message);
+                        blnErrorOccurred = true;
+                    }
                 }
                 try
                 {
@@ -200,10 +204,14 @@ namespace PSTConverterWizard
                         }
                         string strMBoxFile = srcMboxFile + "\\" + strFName + ZenreVia.GST.get("destEML");
                         // With the office engine never started here, a failure inside this read is
-                        // caught per file and the loop moves to the next one.
+                        // logged per file and the loop moves to the next one.
                         await ReadFolderStructure(4, null, srcMboxFile, srcMboxFiles[j1].ToString(), string.Empty, null, null, null, null, strNSFFile, srchItemDB[j1]);
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        WriteLogMessage(srcMboxFiles[j1] + " failed: " + ex.Message);
+                        blnErrorOccurred = true;
+                    }
                 }
                 string strSuccessMsg;
                 if (isPDF)

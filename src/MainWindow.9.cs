@@ -25,6 +25,7 @@ namespace PSTConverterWizard
       /// </summary>
       private async void btnCompressFile_Click(object sender, System.EventArgs e)
       {
+        blnErrorOccurred = false;
         try
         {
           string sInputDir=txtInput.Text;
@@ -65,9 +66,7 @@ namespace PSTConverterWizard
 
 
 
-          // The existence test is on the .ico name but the file written is .PkgInfo, so the
-          // PkgInfo marker is rewritten on every run unless a .ico file exists.
-          fileName2 = sInputDir+"\\"+"OPIM_source"+".ico";
+          fileName2 = sInputDir+"\\"+"OPIM_source"+".PkgInfo";
 
           if (!File.Exists(fileName2))
           {
@@ -150,7 +149,12 @@ namespace PSTConverterWizard
                 srcSubDir=null;
                 outputDir=null;
                 resultsDir=null;
-              }catch(Exception ex) { continue; }
+              }catch(Exception ex)
+              {
+                this.WriteLogMessage(srcMboxFiles[iLoop]+" failed: "+ex.Message);
+                blnErrorOccurred=true;
+                continue;
+              }
             }
           }
 
@@ -185,8 +189,9 @@ namespace PSTConverterWizard
               // The archive is closed even when appending failed, so a partial zip file may be
               // left behind.
               success = zip.WriteZipAndClose();
-              // The work folder is deleted only after a successful append, so nothing is lost when
-              // zipping fails; delete errors are ignored.
+              bZippingDone = bZippingDone && success;
+              // The work folder is deleted only after a successful append and write, so nothing is
+              // lost when zipping fails; delete errors are ignored.
               if(bZippingDone) 
               {
                 this.USBLogProgressChanged(-2);
@@ -258,6 +263,8 @@ namespace PSTConverterWizard
           this.CreateUserConfigFile();
 
           MainWindow.TopMostMessageBox.Show(msg,this.strAppTitle);
+          if (blnErrorOccurred)
+            MainWindow.TopMostMessageBox.Show("Some items could not be extracted. Please check the log file for details.",this.strAppTitle);
           if (bCompress)
           {
             msg="Windows10Migrator executable is encrypted successfully";

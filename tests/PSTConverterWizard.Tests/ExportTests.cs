@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using ICSharpCode.SharpZipLib.GZip;
@@ -171,11 +172,14 @@ namespace PSTConverterWizard.Tests
         [Fact]
         public void CompressZipsTheImagesWhenUnlocked()
         {
-            string input = Mail.Folder() + "\\in";
+            string input = Mail.Folder() + "\\in", blocked = Mail.Folder() + "\\in";
+            Directory.CreateDirectory(blocked + "-images.zip"); // a folder where the zip would go: writing it fails
+            Window failed;
             Chilkat.StandIn.UnlockGranted = true;
             try
             {
                 Export(AllThree, main => main.txtInput.Text = input, main => main.btnCompressFile.PerformClick(), 1);
+                failed = Export(AllThree, main => main.txtInput.Text = blocked, main => main.btnCompressFile.PerformClick(), 1);
             }
             finally
             {
@@ -188,6 +192,9 @@ namespace PSTConverterWizard.Tests
                 Assert.Equal(Convert.FromBase64String(Mail.Png), png.ToArray());
             }
             Assert.False(Directory.Exists(input));
+
+            Assert.True(File.Exists(blocked + "\\images\\a.mbox\\a-3-dot.png"));
+            Assert.EndsWith("under the folder " + blocked, failed.Boxes[0]);
         }
 
         [Fact]
@@ -198,7 +205,55 @@ namespace PSTConverterWizard.Tests
                 main => main.btnBulkConvert.PerformClick(), 1);
             Assert.Equal(new[] { "Plain hello", "HTML hello" }, Subjects(output + "\\ExportedData"));
             Assert.False(Directory.Exists(output + "\\LogFiles"));
-            Assert.Contains("a.mbox: 2 items", File.ReadAllText(Directory.GetFiles(output, "_RALRABEX_MigrationLogFile_EXP_*.log").Single()));
+            string merged = Directory.GetFiles(output, "_RALRABEX_MigrationLogFile_EXP_*.log").Single();
+            Assert.Contains("a.mbox: 2 items", File.ReadAllText(merged));
+            Assert.DoesNotContain(":", Path.GetFileName(merged)); // a name that Windows takes
+        }
+
+        // Each job, handed a mailbox that went missing after it was loaded, logs it, goes on with the next one and
+        // ends with its "some items failed" box (the NSF job first shows its own error box).
+        [Theory]
+        [InlineData("btnMigrate", "textLocation", 3)]
+        [InlineData("btnExportMbox", "textLocation", 3)]
+        [InlineData("btnDOC", "ImportFilePathTxt", 2)]
+        [InlineData("btnRTF", "ImportFilePathTxt", 2)]
+        [InlineData("exportMsgToPDFToolStripMenuItem", "txtDestFile", 2)]
+        [InlineData("exportNsfToPDFForIndexedItemsToolStripMenuItem", "txtDestFile", 2)]
+        [InlineData("btnNSF", "txtSelectedTargetFolder", 3)]
+        [InlineData("btnCompressFile", "txtInput", 2)]
+        [InlineData("btnBulkConvert", "txtOutputFolder", 2)]
+        [InlineData("btnBulkConvert2", "txtOutputFolder", 2)]
+        public void AMailboxThatCannotBeReadIsReported(string button, string targetBox, int boxes)
+        {
+            string source = Mail.Folder(), target = Mail.Folder();
+            Window.Run(window =>
+            {
+                window.LoadFiles(Mail.Write(source, "a.mbox", Mail.Plain), Mail.Write(source, "b.mbox", Mail.Plain));
+                File.Delete(source + "\\a.mbox");
+                object Control(string name) => typeof(MainWindow).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window.Main);
+                ((Control)Control(targetBox)).Text = target;
+                Control(button).GetType().GetMethod("PerformClick").Invoke(Control(button), null);
+                window.WaitForBoxes(boxes);
+            });
+            string log = Mail.Log();
+            Assert.Contains("b.mbox: 1 items", log.Substring(log.IndexOf(source + "\\a.mbox failed: ")));
+        }
+
+        // A file whose name starts with ImportOutlookFilesLog.txt keeps the source's path in its database name; a
+        // database that cannot be made there (its folder is missing) is reported too.
+        [Fact]
+        public void NsfExportReportsADatabaseItCannotMake()
+        {
+            string source = Mail.Folder();
+            Window.Run(window =>
+            {
+                window.LoadFiles(Mail.Write(source, "ImportOutlookFilesLog.txt", Mail.Plain));
+                window.Main.txtSelectedTargetFolder.Text = Mail.Folder() + "\\missing";
+                window.Main.btnNSF.PerformClick();
+                window.WaitForBoxes(2);
+                Assert.Equal("Some items could not be exported. Please check the log file for details.", window.Boxes[1]);
+            });
+            Assert.Contains(source + "\\ImportOutlookFilesLog.txt failed: ", Mail.Log());
         }
 
         [Fact]
